@@ -273,7 +273,7 @@ public class ConnectionManager : MonoBehaviour
                 if (path[i].IsValve || path[i].IsStarter)
                 {
                     path[i].IsValve = false;
-                    path[i].waterFilling.DrainFromConnector(path[i],isUsedInDrainAll: true);
+                    path[i].waterFilling.DrainFromConnector(path[i],slow: true);
                 }
             }
             else if (path[i].WaterState == WaterStateEnum.WaterFall)
@@ -286,7 +286,7 @@ public class ConnectionManager : MonoBehaviour
                     if (path[i].IsValve)
                     {
                         path[i].IsValve = false;
-                        path[i].waterFilling.DrainFromConnector(path[i],isUsedInDrainAll: true);
+                        path[i].waterFilling.DrainFromConnector(path[i],slow: true);
                     }
                 }
             }
@@ -418,7 +418,7 @@ public class ConnectionManager : MonoBehaviour
         FinishRotateEvent?.Invoke(shape, rotationType);
         StartWater(shape);
 
-        if (rotationType == RotationType.Normal)
+        if (rotationType == RotationType.COMMON)
         {
             rotatedShapes.Add(shape);
         }
@@ -443,7 +443,7 @@ public class ConnectionManager : MonoBehaviour
                 if (Diff[i].IsValve)
                 {
                     Diff[i].IsValve = false;
-                    Diff[i].waterFilling.DrainFromConnector(Diff[i],isUsedInDrainAll: true);
+                    Diff[i].waterFilling.DrainFromConnector(Diff[i],slow: true);
                 }
 
                 if (Diff[i].IsFinal && ExitLostEvent != null)
@@ -469,7 +469,7 @@ public class ConnectionManager : MonoBehaviour
                     if (Diff[i].IsValve)
                     {
                         Diff[i].IsValve = false;
-                        Diff[i].waterFilling.DrainFromConnector(Diff[i],isUsedInDrainAll: true);
+                        Diff[i].waterFilling.DrainFromConnector(Diff[i],slow: true);
                     }
                 }
             }
@@ -505,7 +505,7 @@ public class ConnectionManager : MonoBehaviour
         {
             zeroConnector = path[0];
             zeroConnector.WaterState = WaterStateEnum.WaterTurnOn;
-            zeroConnector.transform.parent.GetComponentInChildren<WaterFilling>().FillFromConnector(zeroConnector, trueIfPlaySound: false);
+            zeroConnector.transform.parent.GetComponentInChildren<WaterFilling>().FillFromConnector(zeroConnector, slow: false);
         }
     }
 
@@ -531,7 +531,7 @@ public class ConnectionManager : MonoBehaviour
                     lst[i].WaterState = WaterStateEnum.WaterTurnOn;
                     path.Add(lst[i]);
                     lst[i].IsValve = true;
-                    lst[i].waterFilling.FillFromConnector(lst[i], trueIfPlaySound: false);
+                    lst[i].waterFilling.FillFromConnector(lst[i], slow: false);
                     WaterConnected?.Invoke();
                 }
             }

@@ -218,18 +218,23 @@ public class GameModeManager : MonoBehaviour
         switch (GameMode)
         {
             case GameModesEnum.Simple:
-                // Simple mode wins at once if no water animation is playing. Otherwise the win
-                // waits, and nothing here checks it again.
-                if (ConnectionManager.Instance.waterAnimsCounter == 0)
-                {
-                    this.WinGameEvent(this.GameMode);
-                }
+                // Simple mode wins once no water animation is playing, if the exit is still found
+                // and the game still runs then.
+                StartCoroutine(SimpleWinCheck());
                 break;
             case GameModesEnum.LimitedSteps:
                 break;
             case GameModesEnum.LimitedWater:
                 break;
         }
+    }
+
+    private IEnumerator SimpleWinCheck()
+    {
+        while (ConnectionManager.Instance.waterAnimsCounter != 0)
+            yield return null;
+        if (exitFound && GameManager.Instance.gameRunning)
+            this.WinGameEvent(this.GameMode);
     }
 
 	public LevelStateEnum GetLevelState()
@@ -296,7 +301,7 @@ public class GameModeManager : MonoBehaviour
 		{
 			// A left clockwise turn spends a step and any other rotation gives one back, so
 			// turning a piece back restores its step.
-			this.StepsCountdown += (rotationType == RotationType.LeftClockWise) ? -1 : 1;
+			this.StepsCountdown += (rotationType == RotationType.COMMON) ? -1 : 1;
 			if (this.StepTickEvent != null)
 			{
 				this.StepTickEvent(this.stepsCounterMax, this.StepsCountdown);

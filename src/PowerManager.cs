@@ -17,6 +17,7 @@ public class PowerManager : SingletonPattern<PowerManager>
 	void Start () 
 	{
 		SetFPS(60);
+		if (SceneController.Instance != null) SceneController.Instance.AfterSceneLoad += AfterSceneLoad;
 	}
 
 	private void AfterSceneLoad(string sceneName) 

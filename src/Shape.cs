@@ -103,7 +103,7 @@ public class Shape : AbstractShape {
     }
 
     public void StartRotating() {
-        if (cell.LinkType == CellLinkType.NONE)
+        if (cell.LinkType == LinkTypeEnum.NONE)
             return;
         if (GameManager.Instance.gameRunning == false)
             return;

@@ -98,6 +98,8 @@ public class TutorialManager : MonoBehaviour
         if (SaveManager.Instance.CurrentChapterNum == 0 && Tutorial)
         {
             StartCoroutine(StartTutorialAnimation());
+            var pulse = BoardManager.Instance.boardCellList[aqueductIndex[0]].GetComponentInChildren<Board.Shapes.ShapeTutorialAnimator>();
+            if (pulse != null) pulse.StartPulseAnimation();
         }
     }
 

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks an object as a touch control.
+/// </summary>
+public interface IControl
+{
+}
