@@ -26,7 +26,7 @@ public static class Commands
                     Engine.Run(float.Parse(w[1], Inv));
                     break;
                 case "click":
-                    GameObject go = Engine.Find(rest);
+                    GameObject go = Find(rest);
                     if (go == null) Console.WriteLine("not found: " + rest);
                     else Engine.Click(go);
                     break;
@@ -73,6 +73,32 @@ public static class Commands
         return true;
     }
 
+    // A scene path as Engine.Find takes it; "Name[2]" picks the third child of that name (clones share names).
+    public static GameObject Find(string path)
+    {
+        string[] parts = path.Split('/');
+        GameObject root = Engine.Find(parts[0]);
+        return root == null ? null : Walk(root.transform, parts, 1);
+    }
+
+    static GameObject Walk(Transform t, string[] parts, int i)
+    {
+        if (i == parts.Length) return t.gameObject;
+        string name = parts[i];
+        int index = -1;
+        int open = name.LastIndexOf('[');
+        if (open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out index)) name = name.Substring(0, open);
+        int seen = 0;
+        for (int k = 0; k < t.childCount; k++)
+        {
+            Transform child = t.GetChild(k);
+            if (child.name != name || (index >= 0 && seen++ != index)) continue;
+            GameObject found = Walk(child, parts, i + 1);
+            if (found != null || index >= 0) return found;
+        }
+        return null;
+    }
+
     static Component[] Own(GameObject g) => g.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == g).ToArray();
 
     static float F(string s) => float.Parse(s, Inv);
@@ -97,9 +123,11 @@ public static class Commands
         foreach (GameObject g in kept) ShowNode(g, 1);
     }
 
-    // TEMP until Scene.GetRootGameObjects is back in the engine stand-in.
-    static GameObject[] Roots(Scene s) => ((IEnumerable)typeof(Engine).GetMethod("Roots", BindingFlags.NonPublic | BindingFlags.Static)
-        .Invoke(null, new[] { typeof(Scene).GetField("data", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s) })).Cast<GameObject>().ToArray();
+    // The engine stand-in has no Scene.GetRootGameObjects (nothing in src/ calls it), so its internal Roots is read by reflection.
+    static readonly MethodInfo RootsOf = typeof(Engine).GetMethod("Roots", BindingFlags.NonPublic | BindingFlags.Static);
+    static readonly FieldInfo SceneData = typeof(Scene).GetField("data", BindingFlags.NonPublic | BindingFlags.Instance);
+
+    static GameObject[] Roots(Scene s) => ((IEnumerable)RootsOf.Invoke(null, new[] { SceneData.GetValue(s) })).Cast<GameObject>().ToArray();
 
     static void ShowNode(GameObject g, int depth)
     {
@@ -112,7 +140,7 @@ public static class Commands
 
     static void ShowObject(string path)
     {
-        GameObject g = Engine.Find(path);
+        GameObject g = Find(path);
         if (g == null)
         {
             Console.WriteLine("not found: " + path);
@@ -173,7 +201,7 @@ public static class Commands
 
     static string V(Vector3 v) => "(" + N(v.x) + ", " + N(v.y) + ", " + N(v.z) + ")";
 
-    static string N(float f) => f == 0 ? "0" : f.ToString("0.##", Inv);
+    static string N(float f) => Math.Round(f, 2) == 0 ? "0" : f.ToString("0.##", Inv);
 
     static string Format(object v, int depth)
     {
@@ -191,7 +219,10 @@ public static class Commands
                 return "[" + string.Join(", ", items.Take(12).Select(x => Format(x, depth + 1))) + (items.Count > 12 ? ", ... " + items.Count + " in all" : "") + "]";
         }
         Type t = v.GetType();
-        if (t.IsPrimitive || t.IsEnum || t.Namespace == "UnityEngine" || depth >= 2) return Convert.ToString(v, Inv);
+        if (t.IsPrimitive || t.IsEnum || depth >= 2 || t.GetMethod("ToString", Type.EmptyTypes).DeclaringType != typeof(ValueType) && t.Namespace == "UnityEngine")
+        {
+            return Convert.ToString(v, Inv);
+        }
         var sb = new StringBuilder("{");
         foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public))
         {

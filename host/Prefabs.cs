@@ -1,7 +1,6 @@
 // The start: the prefabs and assets the scenes and src/ use (style, cells, pieces, waterfall, signs,
 // purchase button, level environments), built in code.
 using System.IO;
-using System.Text.RegularExpressions;
 using UnityEngine;
 
 public static class Prefabs
@@ -32,12 +31,8 @@ public static class Prefabs
             // One environment per level of the data: "Levels_environments/level_C_L".
             foreach (string file in Directory.GetFiles(Engine.ResourcesFolder, "Level_*_*.json"))
             {
-                Match m = Regex.Match(Path.GetFileNameWithoutExtension(file), @"^Level_(\d+)_(\d+)$");
-                if (m.Success)
-                {
-                    string name = "level_" + m.Groups[1].Value + "_" + m.Groups[2].Value;
-                    Resources.Register("Levels_environments/" + name, Environment(name));
-                }
+                string name = "l" + Path.GetFileNameWithoutExtension(file).Substring(1);
+                Resources.Register("Levels_environments/" + name, Environment(name));
             }
         }
     }

@@ -9,7 +9,7 @@ public static class Program
         "usage: Host [--data DIR] [--cloud DIR] [--frame-time SECONDS] [--store GooglePlay|iTunesAppStore|Amazon|MiMarket] [--script FILE]\n" +
         "commands, one a line (# starts a comment):\n" +
         "  wait SECONDS                 run frames for that much game time\n" +
-        "  click PATH                   click an object by scene path, e.g. Chapters/Next\n" +
+        "  click PATH                   click an object by scene path, e.g. Chapters/Next; Name[N] picks the Nth (from 0) child of that name\n" +
         "  key NAME                     a key released next frame, e.g. key Escape\n" +
         "  touch X Y DX DY [X Y DX DY]  one or two touches at screen pixels (1920x1080) that moved by DX,DY, for one frame\n" +
         "  show                         the active objects as a tree, with position and rotation\n" +

@@ -129,7 +129,7 @@ public static class Shapes
         Pair(v, Vector3.zero, (a - b).sqrMagnitude > 3.9f ? a : (a - b));
         Pair(v, b * 0.25f, -b);
         Pair(v, b * 0.5f, -b);
-        return WaterMesh(v, 5);
+        return WaterMesh(v);
     }
 
     // The tee's bar: pairs 0,1 (ends[0]) to 8,9 (ends[1]) over the hub pair 4,5; its stem: pair
@@ -140,7 +140,7 @@ public static class Shapes
         var v = new List<Vector3>(m.vertices);
         Pair(v, ends[2] * 0.15f, -ends[2]);
         Pair(v, ends[2] * 0.5f, -ends[2]);
-        Mesh tee = WaterMesh(v, 5);
+        Mesh tee = WaterMesh(v);
         var t = new List<int>(tee.triangles);
         Strip(t, 10, 2);
         tee.triangles = t.ToArray();
@@ -164,7 +164,7 @@ public static class Shapes
         }
     }
 
-    static Mesh WaterMesh(List<Vector3> v, int stripPairs)
+    static Mesh WaterMesh(List<Vector3> v)
     {
         Mesh m = new Mesh();
         m.name = "water";
@@ -181,12 +181,9 @@ public static class Shapes
             n[i] = Vector3.up;
         }
         m.normals = n;
-        if (stripPairs > 0)
-        {
-            var t = new List<int>();
-            Strip(t, 0, stripPairs);
-            m.triangles = t.ToArray();
-        }
+        var t = new List<int>();
+        Strip(t, 0, 5);
+        m.triangles = t.ToArray();
         return m;
     }
 

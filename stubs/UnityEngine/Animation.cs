@@ -49,7 +49,7 @@ namespace UnityEngine
             }
         }
 
-        // For the start: a trigger of that name (or a state of that name) plays the clip.
+        // For the start: setting the trigger of that name plays the clip.
         public void AddClip(string stateOrTrigger, AnimationClip clip)
         {
             clips[StringToHash(stateOrTrigger)] = clip;

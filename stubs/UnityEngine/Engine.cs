@@ -78,6 +78,8 @@ namespace UnityEngine
             Application.persistentDataPath = persistentDataPath;
             PlayerPrefs.Load(persistentDataPath);
             Resources.Reset();
+            QualitySettings.Reset();
+            Shader.Reset();
             Input.Reset();
             SceneManager.Reset();
         }
