@@ -105,29 +105,17 @@ public static class Commands
 
     static void ShowTree()
     {
-        var listed = new HashSet<GameObject>();
         Console.WriteLine("time " + Time.time.ToString("0.00", Inv) + "s, active scene " + SceneManager.GetActiveScene().name);
         for (int i = 0; i < SceneManager.sceneCount; i++)
         {
             Scene s = SceneManager.GetSceneAt(i);
             Console.WriteLine("scene " + (s.name == "" ? "(untitled)" : s.name) + " #" + s.buildIndex);
-            foreach (GameObject g in Roots(s))
-            {
-                listed.Add(g);
+            foreach (GameObject g in Engine.Roots(s.data))
                 ShowNode(g, 1);
-            }
         }
-        // DontDestroyOnLoad holds the managers that asked for it.
-        GameObject[] kept = new[] { "LevelLoader", "ReleaseManager", "AdManager" }.Select(Engine.Find).Where(g => g != null && !listed.Contains(g)).ToArray();
-        if (kept.Length > 0) Console.WriteLine("scene DontDestroyOnLoad");
-        foreach (GameObject g in kept) ShowNode(g, 1);
+        Console.WriteLine("scene DontDestroyOnLoad");
+        foreach (GameObject g in Engine.Roots(SceneManager.ddol)) ShowNode(g, 1);
     }
-
-    // The engine stand-in has no Scene.GetRootGameObjects (nothing in src/ calls it), so its internal Roots is read by reflection.
-    static readonly MethodInfo RootsOf = typeof(Engine).GetMethod("Roots", BindingFlags.NonPublic | BindingFlags.Static);
-    static readonly FieldInfo SceneData = typeof(Scene).GetField("data", BindingFlags.NonPublic | BindingFlags.Instance);
-
-    static GameObject[] Roots(Scene s) => ((IEnumerable)RootsOf.Invoke(null, new[] { SceneData.GetValue(s) })).Cast<GameObject>().ToArray();
 
     static void ShowNode(GameObject g, int depth)
     {

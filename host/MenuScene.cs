@@ -91,8 +91,9 @@ public static class MenuScene
 
         // The unlock row: shown by Chapters at the first locked chapter, or by the no-ads button.
         GameObject unlockGo = Make.Obj("UnlockButtons");
-        Make.Add<SpriteRenderer>(Make.Obj("Panel", unlockGo.transform, new Vector3(0, 0, 1))).sprite = Make.Sprite("unlockPanel");
-        unlockGo.transform.GetChild(0).gameObject.AddComponent<AnimatableObject>();
+        GameObject panel = Make.Obj("Panel", unlockGo.transform, new Vector3(0, 0, 1));
+        Make.Add<SpriteRenderer>(panel).sprite = Make.Sprite("unlockPanel");
+        Make.Add<AnimatableObject>(panel);
         LocalizedTextMesh title = LocalizedLabel("Title", unlockGo.transform, new Vector3(0, 1.5f, 0), "UnlockTitle");
         LocalizedTextMesh description = LocalizedLabel("Description", unlockGo.transform, new Vector3(0, 0.8f, 0), "UnlockDescription");
         Transform payContainer = Make.Obj("PayButtons", unlockGo.transform, new Vector3(0, -0.5f, 0)).transform;
@@ -130,11 +131,12 @@ public static class MenuScene
         Make.Add<Chapter>(ch, "chapterNumber", number, "lineRenderers", lines);
     }
 
+    // A TextMesh label with its key; AnimatableObject lets the unlock row fade it.
     static LocalizedTextMesh LocalizedLabel(string name, Transform parent, Vector3 pos, string key)
     {
         TextMesh t = Make.TextMesh(name, parent);
         t.transform.localPosition = pos;
-        t.gameObject.AddComponent<AnimatableObject>();
+        if (parent != null) t.gameObject.AddComponent<AnimatableObject>();
         return Make.Add<LocalizedTextMesh>(t.gameObject, "localizedKey", key);
     }
 
@@ -144,9 +146,7 @@ public static class MenuScene
         Make.Add<SpriteRenderer>(hint).sprite = Make.Sprite("hand");
         Make.Add<TutorialMenu>(hint, "animation", Anim(hint, "menu_hint", 2f));
 
-        GameObject rateTitle = Make.Obj("RateGameTitle", null, new Vector3(0, 3, -1));
-        Make.Add<MeshRenderer>(rateTitle);
-        Make.Add<TextMesh>(rateTitle).text = "Do you like the game? Rate it!";
+        GameObject rateTitle = LocalizedLabel("RateGameTitle", null, new Vector3(0, 3, -1), "RateGame").gameObject;
         Make.Add<RateGameTitle>(rateTitle, "chapters", new[] { 1, 2 }, "animation", Anim(rateTitle, "rate_title", 1.5f));
 
         Make.Add<LightShaftsController>(Make.Obj("LightShafts"));

@@ -10,6 +10,7 @@ public static class World
     public static void Start(string dataPath, string cloudPath = null, float frameTime = 0, AppStore? store = null)
     {
         Engine.Reset(dataPath);
+        Social.Active = null;
         PlayGamesPlatform.CloudFolder = cloudPath;
         Engine.DeviceFrameTime = frameTime;
         Store = store ?? AppStore.GooglePlay;
