@@ -24,6 +24,8 @@ public static class LevelScene
         ConnectionManager cm = cmGo.AddComponent<ConnectionManager>();
         GameObject dustGo = Make.Obj("Dust", cmGo.transform, new Vector3(0, 0.1f, 0));
         ParticleSystem dustPs = dustGo.AddComponent<ParticleSystem>();
+        ParticleSystem.MainModule dustMain = dustPs.main;
+        dustMain.startColor = new ParticleSystem.MinMaxGradient(new Color(0.6f, 0.5f, 0.35f, 1), new Color(0.6f, 0.5f, 0.35f, 1));
         cm.dust = dustGo.AddComponent<AfterRotateDust>();
         Make.Set(cm.dust, "ps", dustPs);
 

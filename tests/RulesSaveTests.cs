@@ -85,6 +85,12 @@ public class RulesSaveTests : Rules
         Launch();
         Assert.Equal("3 2|1 4", Saved());
 
+        // An unreadable save file reads as no progress.
+        File.WriteAllText(Path.Combine(Data, Tags.SAVE_NAME + ".sav"), "not a save");
+        Launch();
+        Assert.Equal("Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Null(SaveManager.Instance.ChaptersData);
+
         Assert.True(SaveManager.Instance.DeleteAllSaves());
         Assert.False(SaveManager.Instance.DeleteAllSaves());
         Launch();

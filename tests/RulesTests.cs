@@ -177,7 +177,7 @@ public class RulesTests : Rules
         }
     }
 
-    // Level 0_1 solution: 6 at 0, 10 and 14 at 180 (a straight also fits at 0); 9 and 13 are not in it.
+    // Level 0_1 solution: corner 6 at 0, straights 10 at 180 and 14 at 0; decoys 9 and 13 are not in it.
     [Fact]
     public void StepsLeftAndHintCompareThePiecesWithTheSolution()
     {

@@ -74,14 +74,12 @@ namespace Firebase.RemoteConfig
 
         public static Task FetchAsync()
         {
-            return Task.Run(() =>
+            lock (sync)
             {
-                lock (sync)
-                {
-                    fetched = new Dictionary<string, string>();
-                    info = new ConfigInfo { LastFetchStatus = LastFetchStatus.Success, FetchTime = DateTime.UtcNow };
-                }
-            });
+                fetched = new Dictionary<string, string>();
+                info = new ConfigInfo { LastFetchStatus = LastFetchStatus.Success, FetchTime = DateTime.UtcNow };
+            }
+            return Task.CompletedTask;
         }
 
         public static bool ActivateFetched()

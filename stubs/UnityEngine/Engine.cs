@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -16,6 +17,23 @@ namespace UnityEngine
         {
             public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, OnDisable, OnDestroy;
         }
+
+        // Task continuations started from script code (ContinueWith takes the current scheduler) run
+        // on the main thread at the start of the next frame, as the engine's own context does.
+        sealed class FrameScheduler : TaskScheduler
+        {
+            internal readonly ConcurrentQueue<Task> queue = new ConcurrentQueue<Task>();
+            protected override void QueueTask(Task task) => queue.Enqueue(task);
+            protected override bool TryExecuteTaskInline(Task task, bool queued) =>
+                !queued && Environment.CurrentManagedThreadId == mainThread && TryExecuteTask(task);
+            protected override IEnumerable<Task> GetScheduledTasks() => queue;
+            internal void RunQueued()
+            {
+                for (int n = queue.Count; n > 0 && queue.TryDequeue(out var t); n--) TryExecuteTask(t);
+            }
+        }
+
+        static readonly FrameScheduler scheduler = new FrameScheduler();
 
         sealed class Timer
         {
@@ -64,6 +82,7 @@ namespace UnityEngine
             updaters.Clear();
             coroutines.Clear();
             while (fromThreads.TryDequeue(out _)) { }
+            scheduler.queue.Clear();
             timers.Clear();
             doomed.Clear();
             sceneOps.Clear();
@@ -98,10 +117,18 @@ namespace UnityEngine
 
         public static void Step()
         {
+            var task = new Task(Frame);
+            task.RunSynchronously(scheduler);
+            task.GetAwaiter().GetResult();
+        }
+
+        static void Frame()
+        {
             frame++;
             float dt = Math.Max(1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60), DeviceFrameTime);
             Time.Advance(dt);
             Input.BeginFrame();
+            scheduler.RunQueued();
             while (fromThreads.TryDequeue(out var queued)) Begin(queued);
             RunStarts();
             RunLoop(m => m.FixedUpdate);
