@@ -657,6 +657,7 @@ public class JobsTests : Play, IDisposable
         Assert.Equal(!christmas, Style.aqueductMaterial.IsKeywordEnabled("_WINTER_OFF"));
         Assert.Equal(christmas, Find("level_0_0(Clone)/Christmas/Tree").activeSelf);
         Assert.Equal(christmas, Find("level_0_0(Clone)/Snow").GetComponent<ParticleSystem>().isPlaying);
+        Assert.Equal(christmas, Find("ConnectionManager/Dust").GetComponent<ParticleSystem>().main.startColor.colorMax == Color.white);
     }
 
     [Fact]
