@@ -25,7 +25,7 @@ public class JobsTests : Play, IDisposable
     void IDisposable.Dispose()
     {
         Console.SetOut(console);
-        StandardPurchasingModule.TestPaid = false;
+        PaidStore.On = false;
         Dispose();
     }
 
@@ -490,7 +490,7 @@ public class JobsTests : Play, IDisposable
     [Fact]
     public void Job15_CloudSavesShareProgressBetweenTwoInstalls()
     {
-        StandardPurchasingModule.TestPaid = true;
+        PaidStore.On = true;
         string other = Path.Combine(Data, "other");
         Returning(0, null, other);
         Assert.Null(SaveManager.Instance.ChaptersData);
@@ -559,13 +559,13 @@ public class JobsTests : Play, IDisposable
     [Fact]
     public void Job16_AfterAPurchaseTheRowOffersDonations()
     {
-        StandardPurchasingModule.TestPaid = true;
+        PaidStore.On = true;
         Returning();
         Assert.Equal("0.99", Price(1));
         Assert.Equal("USD", Child(PayButton(1), "currency").GetComponent<TextMesh>().text);
         Engine.Click(PayButton(1).gameObject);
         Engine.Run(4);
-        Saw("[Billing] bought unlock_chapters_2");
+        Saw("ProcessPurchase: PASS. Product: unlock_chapters_2");
         Saw("[DevToDev] real_payment");
         Assert.Equal(UnlockType.Purchase, SaveManager.Instance.unlockType);
         Assert.True(ChapterOpen(2));
@@ -577,7 +577,7 @@ public class JobsTests : Play, IDisposable
         Assert.Equal(SmartLocalization.LanguageManager.Instance.GetTextValue("Donation"), Find("UnlockButtons/Title").GetComponent<TextMesh>().text);
         Engine.Click(PayButton(0).gameObject);
         Engine.Run(1);
-        Saw("[Billing] bought donation_1");
+        Saw("ProcessPurchase: PASS. Product: donation_1");
         Assert.Equal(SmartLocalization.LanguageManager.Instance.GetTextValue("Thanks"), Find("UnlockButtons/Description").GetComponent<TextMesh>().text);
     }
 

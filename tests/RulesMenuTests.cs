@@ -13,14 +13,14 @@ public class RulesMenuTests : Rules
 
     void MenuWithStore(bool paid, UnlockType unlock = UnlockType.None)
     {
-        StandardPurchasingModule.TestPaid = paid;
+        PaidStore.On = paid;
         try
         {
             Menu(null, unlock);
         }
         finally
         {
-            StandardPurchasingModule.TestPaid = false;
+            PaidStore.On = false;
         }
     }
 
@@ -48,7 +48,7 @@ public class RulesMenuTests : Rules
     [InlineData(UnlockType.Advertises, true, "1", 1, UnlockType.Purchase, false)]
     public void EachWayOfUnlockingSavesItsType(UnlockType before, bool paid, string target, int taps, UnlockType after, bool noAdsShown)
     {
-        StandardPurchasingModule.TestPaid = paid;
+        PaidStore.On = paid;
         try
         {
             Menu(null, before);
@@ -62,7 +62,7 @@ public class RulesMenuTests : Rules
         }
         finally
         {
-            StandardPurchasingModule.TestPaid = false;
+            PaidStore.On = false;
         }
         Assert.Equal(after, SaveManager.Instance.unlockType);
         Assert.Equal(noAdsShown, Find("MenuButtons/NoAds").activeSelf);
@@ -74,7 +74,7 @@ public class RulesMenuTests : Rules
     [Fact]
     public void AfterAPurchaseTheRowTakesDonations()
     {
-        StandardPurchasingModule.TestPaid = true;
+        PaidStore.On = true;
         try
         {
             Menu(null, UnlockType.Purchase);
@@ -86,7 +86,7 @@ public class RulesMenuTests : Rules
         }
         finally
         {
-            StandardPurchasingModule.TestPaid = false;
+            PaidStore.On = false;
         }
         Assert.True(Find("UnlockButtons/Description").activeSelf);
         Assert.Equal("Thank you for your support!", Find("UnlockButtons/Description").GetComponent<TextMesh>().text);

@@ -1,4 +1,4 @@
-// Stand-in for the game engine's billing API (UnityEngine.Purchasing): the store answers unpaid (not available, nothing bought, nothing to restore); only a test may switch it to paid.
+// Stand-in for the game engine's billing API (UnityEngine.Purchasing): the store answers unpaid (not available, nothing bought, nothing to restore); only a test may hand it a paid store of its own.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,29 +28,29 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public string id { get; internal set; }
-        public ProductType type { get; internal set; }
+        public string id { get; set; }
+        public ProductType type { get; set; }
     }
 
     public class ProductMetadata
     {
-        public decimal localizedPrice { get; internal set; }
-        public string isoCurrencyCode { get; internal set; }
+        public decimal localizedPrice { get; set; }
+        public string isoCurrencyCode { get; set; }
     }
 
     public class Product
     {
-        public ProductDefinition definition { get; internal set; }
-        public ProductMetadata metadata { get; internal set; }
-        public bool availableToPurchase { get; internal set; }
-        public string transactionID { get; internal set; }
+        public ProductDefinition definition { get; set; }
+        public ProductMetadata metadata { get; set; }
+        public bool availableToPurchase { get; set; }
+        public string transactionID { get; set; }
     }
 
     public class ProductCollection
     {
-        internal readonly Product[] products;
+        public readonly Product[] products;
 
-        internal ProductCollection(Product[] products)
+        public ProductCollection(Product[] products)
         {
             this.products = products;
         }
@@ -63,7 +63,7 @@ namespace UnityEngine.Purchasing
 
     public class PurchaseEventArgs
     {
-        public Product purchasedProduct { get; internal set; }
+        public Product purchasedProduct { get; set; }
     }
 
     public interface IStoreController
@@ -100,9 +100,8 @@ namespace UnityEngine.Purchasing
 
     public class StandardPurchasingModule : IPurchasingModule
     {
-        // Set only by tests: makes the store available at 0.99 USD a product, buying succeeds and restore
-        // hands back the non-consumables bought in this process.
-        public static bool TestPaid;
+        // The store this device reaches: none. Only a test sets one (a paid store whose code lies in tests/).
+        public static Action<IStoreListener, ProductDefinition[]> Store;
 
         public static StandardPurchasingModule Instance()
         {
@@ -131,65 +130,13 @@ namespace UnityEngine.Purchasing
     {
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            if (!StandardPurchasingModule.TestPaid)
+            if (StandardPurchasingModule.Store == null)
             {
                 Debug.Log("[Billing] store not available");
                 listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable);
                 return;
             }
-            var products = builder.definitions.Select(d => new Product
-            {
-                definition = d,
-                metadata = new ProductMetadata { localizedPrice = 0.99m, isoCurrencyCode = "USD" },
-                availableToPurchase = true
-            }).ToArray();
-            Debug.Log("[Billing] test store available with " + products.Length + " products");
-            var store = new TestStore(listener, new ProductCollection(products));
-            listener.OnInitialized(store, store);
-        }
-    }
-
-    // The paid store a test switches on.
-    class TestStore : IStoreController, IExtensionProvider, IAppleExtensions
-    {
-        static readonly HashSet<string> owned = new HashSet<string>();
-        readonly IStoreListener listener;
-
-        internal TestStore(IStoreListener listener, ProductCollection products)
-        {
-            this.listener = listener;
-            this.products = products;
-        }
-
-        public ProductCollection products { get; }
-
-        public void InitiatePurchase(Product product)
-        {
-            if (product == null || !product.availableToPurchase || !products.products.Contains(product))
-            {
-                Debug.Log("[Billing] purchase failed: product unavailable");
-                listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
-                return;
-            }
-            product.transactionID = Guid.NewGuid().ToString("N");
-            Debug.Log("[Billing] bought " + product.definition.id + " transaction " + product.transactionID);
-            if (product.definition.type == ProductType.NonConsumable) owned.Add(product.definition.id);
-            listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
-        }
-
-        public T GetExtension<T>() where T : IStoreExtension
-        {
-            return this is T extension ? extension : default(T);
-        }
-
-        public void RestoreTransactions(Action<bool> callback)
-        {
-            foreach (var product in products.products.Where(p => owned.Contains(p.definition.id)))
-            {
-                Debug.Log("[Billing] restored " + product.definition.id);
-                listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
-            }
-            callback(true);
+            StandardPurchasingModule.Store(listener, builder.definitions.ToArray());
         }
     }
 }
