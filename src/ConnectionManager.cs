@@ -399,7 +399,7 @@ public class ConnectionManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears the rotating flags before StartWater so that neighbours can reconnect. Only Normal
+    /// Clears the rotating flags before StartWater so that neighbours can reconnect. Only COMMON
     /// rotations are recorded, so an undo rotation is never undone again.
     /// </summary>
     private void OnRotateFinish(Shape shape, RotationType rotationType)

@@ -299,7 +299,7 @@ public class GameModeManager : MonoBehaviour
 	{
 		if (GameMode == GameModesEnum.LimitedSteps)
 		{
-			// A left clockwise turn spends a step and any other rotation gives one back, so
+			// A player's (COMMON) turn spends a step and any other rotation gives one back, so
 			// turning a piece back restores its step.
 			this.StepsCountdown += (rotationType == RotationType.COMMON) ? -1 : 1;
 			if (this.StepTickEvent != null)
