@@ -26,7 +26,7 @@ public static class Commands
                     Engine.Run(float.Parse(w[1], Inv));
                     break;
                 case "click":
-                    GameObject go = Find(rest);
+                    GameObject go = Engine.Find(rest);
                     if (go == null) Console.WriteLine("not found: " + rest);
                     else Engine.Click(go);
                     break;
@@ -73,32 +73,6 @@ public static class Commands
         return true;
     }
 
-    // A scene path as Engine.Find takes it; "Name[2]" picks the third child of that name (clones share names).
-    public static GameObject Find(string path)
-    {
-        string[] parts = path.Split('/');
-        GameObject root = Engine.Find(parts[0]);
-        return root == null ? null : Walk(root.transform, parts, 1);
-    }
-
-    static GameObject Walk(Transform t, string[] parts, int i)
-    {
-        if (i == parts.Length) return t.gameObject;
-        string name = parts[i];
-        int index = -1;
-        int open = name.LastIndexOf('[');
-        if (open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out index)) name = name.Substring(0, open);
-        int seen = 0;
-        for (int k = 0; k < t.childCount; k++)
-        {
-            Transform child = t.GetChild(k);
-            if (child.name != name || (index >= 0 && seen++ != index)) continue;
-            GameObject found = Walk(child, parts, i + 1);
-            if (found != null || index >= 0) return found;
-        }
-        return null;
-    }
-
     static Component[] Own(GameObject g) => g.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == g).ToArray();
 
     static float F(string s) => float.Parse(s, Inv);
@@ -128,7 +102,7 @@ public static class Commands
 
     static void ShowObject(string path)
     {
-        GameObject g = Find(path);
+        GameObject g = Engine.Find(path);
         if (g == null)
         {
             Console.WriteLine("not found: " + path);

@@ -174,13 +174,14 @@ namespace UnityEngine
 
         public static void After(float seconds, Object owner, Action action) => AddTimer(seconds, owner, action);
 
+        // A scene path "Root/Child/Grandchild"; "Name[2]" picks the third child of that name (clones share names).
         public static GameObject Find(string path)
         {
             var parts = path.Split('/');
             foreach (var s in SceneManager.scenes.Append(SceneManager.ddol).ToArray())
                 foreach (var r in Roots(s))
                 {
-                    var found = Walk(r, parts, 0);
+                    var found = r.name == parts[0] ? Walk(r, parts, 0) : null;
                     if (found != null) return found;
                 }
             return null;
@@ -188,12 +189,15 @@ namespace UnityEngine
 
         static GameObject Walk(GameObject g, string[] parts, int i)
         {
-            if (g.name != parts[i]) return null;
             if (i == parts.Length - 1) return g;
+            string name = parts[i + 1];
+            int index = -1, seen = 0, open = name.LastIndexOf('[');
+            if (open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out index)) name = name.Substring(0, open);
             foreach (var k in g.tr.kids)
             {
+                if (k.go.name != name || (index >= 0 && seen++ != index)) continue;
                 var found = Walk(k.go, parts, i + 1);
-                if (found != null) return found;
+                if (found != null || index >= 0) return found;
             }
             return null;
         }
