@@ -49,7 +49,6 @@ namespace Firebase.RemoteConfig
 
     public static class FirebaseRemoteConfig
     {
-        static readonly object sync = new object();
         static readonly Dictionary<string, string> defaults = new Dictionary<string, string>();
         static readonly Dictionary<string, string> active = new Dictionary<string, string>();
         static Dictionary<string, string> fetched;
@@ -57,50 +56,38 @@ namespace Firebase.RemoteConfig
 
         public static ConfigInfo Info
         {
-            get { lock (sync) { return info; } }
+            get { return info; }
         }
 
         public static void SetDefaults(IDictionary<string, object> values)
         {
-            lock (sync)
+            defaults.Clear();
+            foreach (var pair in values)
             {
-                defaults.Clear();
-                foreach (var pair in values)
-                {
-                    defaults[pair.Key] = Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
-                }
+                defaults[pair.Key] = Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
             }
         }
 
         public static Task FetchAsync()
         {
-            lock (sync)
-            {
-                fetched = new Dictionary<string, string>();
-                info = new ConfigInfo { LastFetchStatus = LastFetchStatus.Success, FetchTime = DateTime.UtcNow };
-            }
+            fetched = new Dictionary<string, string>();
+            info = new ConfigInfo { LastFetchStatus = LastFetchStatus.Success, FetchTime = DateTime.UtcNow };
             return Task.CompletedTask;
         }
 
         public static bool ActivateFetched()
         {
-            lock (sync)
-            {
-                if (fetched == null) return false;
-                foreach (var pair in fetched) active[pair.Key] = pair.Value;
-                fetched = null;
-                return true;
-            }
+            if (fetched == null) return false;
+            foreach (var pair in fetched) active[pair.Key] = pair.Value;
+            fetched = null;
+            return true;
         }
 
         public static ConfigValue GetValue(string key)
         {
-            lock (sync)
-            {
-                string value;
-                if (!active.TryGetValue(key, out value)) defaults.TryGetValue(key, out value);
-                return new ConfigValue(value);
-            }
+            string value;
+            if (!active.TryGetValue(key, out value)) defaults.TryGetValue(key, out value);
+            return new ConfigValue(value);
         }
     }
 }

@@ -182,55 +182,49 @@ namespace UnityEngine
 
         internal static void Load(string folder)
         {
-            lock (values)
-            {
-                values.Clear();
-                file = Path.Combine(folder, "PlayerPrefs.json");
-                if (!File.Exists(file)) return;
-                using (var doc = JsonDocument.Parse(File.ReadAllText(file)))
-                    foreach (var kind in doc.RootElement.EnumerateObject())
-                        foreach (var p in kind.Value.EnumerateObject())
-                            values[p.Name] = kind.Name == "ints" ? p.Value.GetInt32()
-                                : kind.Name == "floats" ? p.Value.GetSingle() : (object)p.Value.GetString();
-            }
+            values.Clear();
+            file = Path.Combine(folder, "PlayerPrefs.json");
+            if (!File.Exists(file)) return;
+            using (var doc = JsonDocument.Parse(File.ReadAllText(file)))
+                foreach (var kind in doc.RootElement.EnumerateObject())
+                    foreach (var p in kind.Value.EnumerateObject())
+                        values[p.Name] = kind.Name == "ints" ? p.Value.GetInt32()
+                            : kind.Name == "floats" ? p.Value.GetSingle() : (object)p.Value.GetString();
         }
 
         // Kept as {"ints": {...}, "floats": {...}, "strings": {...}}.
         internal static void Save()
         {
-            lock (values)
+            if (file == null) return;
+            var ms = new MemoryStream();
+            using (var w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = true }))
             {
-                if (file == null) return;
-                var ms = new MemoryStream();
-                using (var w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = true }))
+                w.WriteStartObject();
+                foreach (var kind in new[] { "ints", "floats", "strings" })
                 {
-                    w.WriteStartObject();
-                    foreach (var kind in new[] { "ints", "floats", "strings" })
-                    {
-                        w.WriteStartObject(kind);
-                        foreach (var kv in values)
-                            switch (kv.Value)
-                            {
-                                case int i when kind == "ints": w.WriteNumber(kv.Key, i); break;
-                                case float f when kind == "floats": w.WriteNumber(kv.Key, f); break;
-                                case string s when kind == "strings": w.WriteString(kv.Key, s); break;
-                            }
-                        w.WriteEndObject();
-                    }
+                    w.WriteStartObject(kind);
+                    foreach (var kv in values)
+                        switch (kv.Value)
+                        {
+                            case int i when kind == "ints": w.WriteNumber(kv.Key, i); break;
+                            case float f when kind == "floats": w.WriteNumber(kv.Key, f); break;
+                            case string s when kind == "strings": w.WriteString(kv.Key, s); break;
+                        }
                     w.WriteEndObject();
                 }
-                File.WriteAllBytes(file, ms.ToArray());
+                w.WriteEndObject();
             }
+            File.WriteAllBytes(file, ms.ToArray());
         }
 
         static T Get<T>(string key, T defaultValue)
         {
-            lock (values) return values.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
+            return values.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
         }
 
         static void Set(string key, object value)
         {
-            lock (values) values[key] = value;
+            values[key] = value;
             Save();
         }
 
@@ -243,18 +237,18 @@ namespace UnityEngine
 
         public static bool HasKey(string key)
         {
-            lock (values) return values.ContainsKey(key);
+            return values.ContainsKey(key);
         }
 
         public static void DeleteKey(string key)
         {
-            lock (values) values.Remove(key);
+            values.Remove(key);
             Save();
         }
 
         public static void DeleteAll()
         {
-            lock (values) values.Clear();
+            values.Clear();
             Save();
         }
     }
