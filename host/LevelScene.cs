@@ -70,8 +70,7 @@ public static class LevelScene
         GameUI gameUI = ui.AddComponent<GameUI>();
         GameObject cbGo = Make.Obj("CommercialBreak", ui.transform);
         cbGo.AddComponent<RectTransform>();
-        Animation cbAnim = cbGo.AddComponent<Animation>();
-        cbAnim.clip = new AnimationClip { name = "commercial_break", length = 1f };
+        Animation cbAnim = Make.Anim(cbGo, "commercial_break", 1f);
         Text cbText = UIText("Text", cbGo.transform, "CommercialBreak");
         GameObject cbImage = Make.Obj("Image", cbGo.transform);
         cbImage.AddComponent<RectTransform>();
@@ -113,8 +112,7 @@ public static class LevelScene
         // Cells 6 and 10 (in list order) are the pieces the player turns first in both levels of
         // chapter 0; the first of them pulses.
         GameObject tutGo = Make.Obj("TutorialManager");
-        Animation tutAnim = tutGo.AddComponent<Animation>();
-        tutAnim.clip = new AnimationClip { name = "hint", length = 1f };
+        Animation tutAnim = Make.Anim(tutGo, "hint", 1f);
         ParticleSystem tutPs = Make.Obj("TutorialParticles", tutGo.transform).AddComponent<ParticleSystem>();
         TutorialManager tut = tutGo.AddComponent<TutorialManager>();
         Make.Set(tut, "aqueductIndex", new List<int> { 6, 10 }, "tutorialPs", tutPs, "animation", tutAnim);

@@ -144,10 +144,10 @@ public static class MenuScene
     {
         GameObject hint = Make.Obj("TutorialMenu", null, new Vector3(-2, 1, -1));
         Make.Add<SpriteRenderer>(hint).sprite = Make.Sprite("hand");
-        Make.Add<TutorialMenu>(hint, "animation", Anim(hint, "menu_hint", 2f));
+        Make.Add<TutorialMenu>(hint, "animation", Make.Anim(hint, "menu_hint", 2f));
 
         GameObject rateTitle = LocalizedLabel("RateGameTitle", null, new Vector3(0, 3, -1), "RateGame").gameObject;
-        Make.Add<RateGameTitle>(rateTitle, "chapters", new[] { 1, 2 }, "animation", Anim(rateTitle, "rate_title", 1.5f));
+        Make.Add<RateGameTitle>(rateTitle, "chapters", new[] { 1, 2 }, "animation", Make.Anim(rateTitle, "rate_title", 1.5f));
 
         Make.Add<LightShaftsController>(Make.Obj("LightShafts"));
         Make.Add<Light>(Make.Obj("Directional Light", null, new Vector3(0, 20, 0))).shadowStrength = 0.25f;
@@ -195,13 +195,6 @@ public static class MenuScene
         GameObject hills = Make.Obj("Hills", null, new Vector3(0, -2, 12));
         Make.MeshObj(hills);
         Make.Add<z_AdditionalVertexStreams>(hills, "m_AdditionalVertexStreamMesh", Make.BlankMesh());
-    }
-
-    static Animation Anim(GameObject go, string clip, float length)
-    {
-        Animation a = Make.Add<Animation>(go);
-        a.clip = new AnimationClip { name = clip, length = length };
-        return a;
     }
 
     static string Roman(int n)

@@ -159,13 +159,13 @@ public static class Prefabs
         GameObject root = Make.Obj(name);
         GameObject mill = Make.Obj("Mill", root.transform, new Vector3(-7, 0, 4));
         Make.MeshObj(mill);
-        Animation millAnim = Anim(mill, "mill_turn", 2f);
+        Animation millAnim = Make.Anim(mill, "mill_turn", 2f);
         LevelEnvironmentScript les = root.AddComponent<LevelEnvironmentScript>();
         Make.Set(les, "animations", new[] { millAnim });
 
         GameObject hill = Make.Obj("Hill", root.transform, new Vector3(7, -0.5f, 4));
         Make.MeshObj(hill);
-        Anim(hill, "hill_bloom", 1.5f);
+        Make.Anim(hill, "hill_bloom", 1.5f);
         hill.AddComponent<AnimatedEnvironment>();
 
         DecorativeAqueduct(root.transform, "AqueductIn", new Vector3(-9, 0, 0), true);
@@ -190,13 +190,6 @@ public static class Prefabs
         GameObject snow = Make.Obj("Snow", root.transform, new Vector3(0, 6, 0));
         Make.Set(snow.AddComponent<SnowController>(), "snow", snow.AddComponent<ParticleSystem>());
         return root;
-    }
-
-    static Animation Anim(GameObject go, string clip, float length)
-    {
-        Animation a = go.AddComponent<Animation>();
-        a.clip = new AnimationClip { name = clip, length = length };
-        return a;
     }
 
     // A straight piece off the board with water: its water enters at its slot 2 end, which the
