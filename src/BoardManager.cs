@@ -380,6 +380,7 @@ public class BoardManager : MonoBehaviour {
         GameObject toInstantiate = InstantiateCell (cellPrefab);
 
         toInstantiate.transform.SetParent (boardHolder);
+        toInstantiate.transform.SetSiblingIndex (cell.transform.GetSiblingIndex ());
         toInstantiate.transform.localPosition = localPosition;
         toInstantiate.transform.localEulerAngles = localEulerAngles;
         toInstantiate.GetComponent<Cell> ().SetType (shapeType, cell.LinkType);
@@ -512,10 +513,10 @@ public class BoardManager : MonoBehaviour {
                       if(levelSol.LevelGrid[i].ShapeType == ShapeTypeEnum.Corner || levelSol.LevelGrid[i].ShapeType == ShapeTypeEnum.Tee)
                       {
 
-                        // The extra 180 changes the count for a shape rotated past its target; for
-                        // example current 270, target 0 gives (270+180)%360/90 = 2.
+                        // A shape rotated past its target needs 360 minus the difference; for
+                        // example current 270, target 0 gives (360-270)/90 = 1.
                         if(child.eulerAngles.y > levelSol.LevelGrid[i].Rotation.y ) {
-                            tempDif += 180;
+                            tempDif = 360 - tempDif;
                         }
                         tempDif  %= 360;
                         result += tempDif / 90;

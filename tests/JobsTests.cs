@@ -756,6 +756,9 @@ public class JobsTests : Play, IDisposable
         Assert.False(old);
         Assert.Equal(new Vector3(-0.25f, 0, 0.75f), board.boardCellList[6].transform.localPosition);
         Assert.Equal(ShapeTypeEnum.Straight, board.boardCellList[6].GetComponentInChildren<Shape>().ShapeType);
+        saved = board.SaveToScriptableObj();
+        Assert.Equal(ShapeTypeEnum.Straight, saved.LevelGrid[6].ShapeType);
+        Assert.Equal(new Vector3(0, 0, 1), saved.LevelGrid[6].Position);
 
         board.RandomizeCells();
         Assert.All(board.boardHolder.GetComponentsInChildren<Cell>(), c => Assert.Equal(0f, c.transform.eulerAngles.y % 90, 2));

@@ -184,13 +184,13 @@ public class RulesTests : Rules
         Menu("0 4");
         Play(0, 1);
         BoardManager board = BoardManager.Instance;
-        // Corner 6 at 180 against 0 counts no step (the +180 rule); straights 10 and 14 one each.
-        Assert.Equal(2, board.HowMuchStepsLeftToWin());
+        // Corner 6 at 180 against 0 needs two turns; straights 10 and 14 one each.
+        Assert.Equal(4, board.HowMuchStepsLeftToWin());
         Assert.Equal("Cell(Clone)6", board.GetNextSectionForHint().name);
 
         Tap(14, 3);
         Tap(9);
-        Assert.Equal(1, board.HowMuchStepsLeftToWin());
+        Assert.Equal(3, board.HowMuchStepsLeftToWin());
         Tap(6);
         Assert.Equal(2, board.HowMuchStepsLeftToWin());
         Tap(6);

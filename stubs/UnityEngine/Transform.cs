@@ -52,6 +52,13 @@ namespace UnityEngine
 
         public int GetSiblingIndex() => par == null ? 0 : par.kids.IndexOf(this);
 
+        public void SetSiblingIndex(int index)
+        {
+            if (par == null) return;
+            par.kids.Remove(this);
+            par.kids.Insert(Mathf.Clamp(index, 0, par.kids.Count), this);
+        }
+
         public void SetParent(Transform p) => SetParent(p, true);
 
         public void SetParent(Transform p, bool worldPositionStays)
