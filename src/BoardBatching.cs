@@ -65,6 +65,9 @@ public class BoardBatching : MonoBehaviour
             indicesGroups[i + 1] = indicesGroups[i] + shapeMeshes[i].meshFilter.sharedMesh.vertexCount;
         }
 
+        // The merged mesh of the previous build is released before a new one replaces it.
+        if (meshFilter != null)
+            Destroy(meshFilter.sharedMesh);
         meshFilter = BoardManager.Instance.boardHolder.gameObject.GetComponent<MeshFilter>();
         meshRenderer = BoardManager.Instance.boardHolder.gameObject.GetComponent<MeshRenderer>();
 

@@ -289,11 +289,14 @@ public class BoardManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Snaps each cell's Y rotation down to a multiple of 90; for example 97 becomes 90.
+    /// Snaps each cell's Y rotation to the nearest multiple of 90; for example 97 becomes 90 and
+    /// 89.9 becomes 90.
     /// </summary>
     public void NormalizeCellsRotation () {
         for (int i = 0; i < boardCellList.Count; i++) {
             var mod = boardCellList[i].transform.localEulerAngles.y % 90;
+            if (mod > 45)
+                mod -= 90;
             if (mod != 0) {
                 Vector3 rot = new Vector3 (boardCellList[i].transform.localEulerAngles.x, boardCellList[i].transform.localEulerAngles.y - mod, boardCellList[i].transform.localEulerAngles.z);
                 boardCellList[i].transform.localEulerAngles = rot;
@@ -539,7 +542,8 @@ public class BoardManager : MonoBehaviour {
 
     /// <summary>
     /// Returns the first cell in list order whose shape is more than 45 degrees off the solution,
-    /// or null if none or no solution asset.
+    /// where a full turn, and for a straight pipe a half turn, counts as no difference; or null if
+    /// none or no solution asset.
     /// </summary>
     public Transform GetNextSectionForHint () {
         UpdateCellsList ();
@@ -548,7 +552,7 @@ public class BoardManager : MonoBehaviour {
         if (levelSol != null) {
             for (int i = 0; i < boardCellList.Count; i++) {
                 if (boardCellList[i].transform.childCount > 0 && levelSol.LevelGrid[i].ShapeType != ShapeTypeEnum.Empty &&
-                Mathf.Abs((int) (boardCellList[i].transform.GetChild (0).eulerAngles.y + 0.5f) - (int) (levelSol.LevelGrid[i].Rotation.y + 0.5f)) > 45) {
+                (Mathf.Abs((int) (boardCellList[i].transform.GetChild (0).eulerAngles.y + 0.5f) - (int) (levelSol.LevelGrid[i].Rotation.y + 0.5f)) + 45) % (levelSol.LevelGrid[i].ShapeType == ShapeTypeEnum.Straight ? 180 : 360) > 90) {
                     return boardCellList[i].transform;
                 }
 

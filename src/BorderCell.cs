@@ -19,9 +19,8 @@ public class BorderCell
         this.ShapeType = Type;
         this.LinkType = linkType;
 
-        // DestroyImmediate takes effect at once, so this forward loop skips every second child
-        // when there are several.
-        for (int i = 0; i < transform.childCount; i++) {
+        // DestroyImmediate takes effect at once, so the loop runs backwards to reach every child.
+        for (int i = transform.childCount - 1; i >= 0; i--) {
             DestroyImmediate (transform.GetChild (i).gameObject);
         }
 

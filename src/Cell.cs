@@ -26,9 +26,8 @@ public class Cell
         this.ShapeType = pShapeType;
         this.LinkType = linkType;
 
-        // Same forward DestroyImmediate loop as BorderCell; with several children only every other
-        // one is removed.
-        for (int i = 0; i < transform.childCount; i++) {
+        // Same backward DestroyImmediate loop as BorderCell, so every child is removed.
+        for (int i = transform.childCount - 1; i >= 0; i--) {
             DestroyImmediate (transform.GetChild (i).gameObject);
         }
 

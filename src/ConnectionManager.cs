@@ -55,7 +55,8 @@ public class ConnectionManager : MonoBehaviour
 
     private void OnDisable()
     {
-        shapeList.ForEach(c =>
+        // shapeList is still null when the component is disabled before Start ran.
+        shapeList?.ForEach(c =>
         {
             c.RotateFinishEvent -= OnRotateFinish;
             c.RotateStartEvent -= OnRotateStart;
@@ -212,8 +213,8 @@ public class ConnectionManager : MonoBehaviour
     /// </summary>
     private void FindPathFrom(ModuleConnector connector)
     {
-        // Assumes the connector belongs to a group; a null group would throw.
-        var group = FindGroupWith(connector);
+        // A connector of a single-exit piece belongs to no group and stands alone, ending the walk.
+        var group = FindGroupWith(connector) ?? new List<ModuleConnector> { connector };
         for (int j = 0; j < group.Count; j++)
         {
             if (!FindSimilarConnector(group[j], path))
@@ -239,7 +240,7 @@ public class ConnectionManager : MonoBehaviour
     /// </summary>
     private void FindFinalModuleFrom(ModuleConnector connector)
     {
-        var group = FindGroupWith(connector);
+        var group = FindGroupWith(connector) ?? new List<ModuleConnector> { connector };
         for (int j = 0; j < group.Count; j++)
         {
             if (group[j].IsFinal)

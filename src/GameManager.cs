@@ -253,6 +253,7 @@ public class GameManager : MonoBehaviour
         // restart animation.
         WinGame = false;
         ConnectionManager.Instance.IsFinalModuleBeforeLoseFound = false;
+        levelStartTime = Time.time;
         DevToDevAnalytics.Instance.StartLevel(SaveManager.Instance.CurrentChapterNum, LevelLoader.Instance.LevelNumber);
         FirebaseAnalytics.LogEvent(
 			"level_start","level_number",LevelLoader.Instance.LevelNumber + SaveManager.Instance.CurrentChapterNum * LevelLoader.Instance.chaptersScriptableObj.Chapters[SaveManager.Instance.CurrentChapterNum].levelsCount);

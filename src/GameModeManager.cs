@@ -190,8 +190,9 @@ public class GameModeManager : MonoBehaviour
     private void OnWaterFallTurnedOn()
     {
 
-        // Turning on a waterfall with no water left ends the game. The multiplier is left
-        // unchanged.
+        // Every waterfall is counted, so that its turn-off balances it. Turning on a waterfall
+        // with no water left ends the game.
+        this.waterMultiplier += 1;
         if (this.GameMode == GameModesEnum.LimitedWater && WaterCountdown == 0)
         {
             if (this.GameOverEvent != null)
@@ -200,7 +201,6 @@ public class GameModeManager : MonoBehaviour
             }
             return;
         }
-        this.waterMultiplier += 1;
         if (!GameManager.Instance.IsGenerationRoom)
             SoundManager.Instance.PlaySound(AudioClipEnum.WaterFallIn);
     }

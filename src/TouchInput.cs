@@ -16,8 +16,8 @@ public class TouchInput : MonoBehaviour
         {
             foreach (Touch touch in Input.touches)
             {
-                // The declared mask is not passed, so every layer can be hit.
-                if (Physics.Raycast(Camera.main.ScreenPointToRay(touch.position), out hit, Mathf.Infinity))
+                // Only the layers in touchInputMask can be hit.
+                if (Physics.Raycast(Camera.main.ScreenPointToRay(touch.position), out hit, Mathf.Infinity, touchInputMask))
                 {
                     Debug.Log("Touches couunt: " + Input.touchCount);
                     if (hit.collider.transform.gameObject.GetComponent<IControl>() == null)

@@ -30,8 +30,11 @@ public class WaterFillingAnimationsEventsHandler : MonoBehaviour
 
         if (!outAnimations.Contains(name) && inAnimations.Contains(name))
         {
+            // An in clip that starts while one is still counted adds nothing, since the flag
+            // allows only one decrement.
+            if (!animating)
+                ++ConnectionManager.Instance.waterAnimsCounter;
             animating = true;
-            ++ConnectionManager.Instance.waterAnimsCounter;
 
             if (meshRenderer != null)
             {
@@ -68,9 +71,9 @@ public class WaterFillingAnimationsEventsHandler : MonoBehaviour
 
     public void Interruption()
     {
-        // Uses the name recorded by the last AnimStart, so an interruption after an out clip has
-        // started leaves the counter unchanged.
-        if (inAnimations.Contains(lastAnim) && animating)
+        // Only in clips set the flag, so an in clip interrupted after an out clip has started is
+        // still counted down.
+        if (animating)
         {
             animating = false;
             --ConnectionManager.Instance.waterAnimsCounter;

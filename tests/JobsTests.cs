@@ -374,6 +374,11 @@ public class JobsTests : Play, IDisposable
         Assert.Equal(WaterStateEnum.WaterFall, Ends(2).First(e => !e.IsStarter).WaterState);
         Assert.All(Ends(13), e => Assert.Equal(WaterStateEnum.WaterTurnOff, e.WaterState));
         Saw("[DevToDev] Click_Restart_Button Chapter=0 Level=0 Stars=0");
+
+        // The playtime of the next win counts from the restart.
+        Taps(6, 10);
+        Won();
+        Saw("success=True duration=6 ");
     }
 
     [Fact]
@@ -747,8 +752,10 @@ public class JobsTests : Play, IDisposable
         Assert.Equal(LinkTypeEnum.In, saved.LevelGrid[2].LinkType);
 
         board.boardCellList[9].transform.localEulerAngles = new Vector3(0, 277, 0);
+        board.boardCellList[8].transform.localEulerAngles = new Vector3(0, 89.9f, 0);
         board.NormalizeCellsRotation();
         Assert.Equal(270f, board.boardCellList[9].transform.localEulerAngles.y, 2);
+        Assert.Equal(90f, board.boardCellList[8].transform.localEulerAngles.y, 2);
 
         GameObject old = board.boardCellList[6];
         board.UpdateCell(old.GetComponent<Cell>());

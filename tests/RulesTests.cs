@@ -196,11 +196,15 @@ public class RulesTests : Rules
         Tap(6);
         Assert.Equal(1, board.HowMuchStepsLeftToWin());
         Assert.Equal("Cell(Clone)10", board.GetNextSectionForHint().name);
+        // Corner 6 reading just below 360 against 0 is aligned for both.
+        Board(6).transform.GetChild(0).eulerAngles = new Vector3(0, 359.8f, 0);
+        Assert.Equal(1, board.HowMuchStepsLeftToWin());
+        Assert.Equal("Cell(Clone)10", board.GetNextSectionForHint().name);
 
-        // Straight 14 at 180 costs no step but is still off for the hint.
+        // Straight 14 at 180 costs no step and needs no hint.
         Tap(10, 1, 3);
         Assert.Equal(0, board.HowMuchStepsLeftToWin());
-        Assert.Equal("Cell(Clone)14", board.GetNextSectionForHint().name);
+        Assert.Null(board.GetNextSectionForHint());
     }
 
     [Fact]

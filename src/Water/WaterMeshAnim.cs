@@ -327,8 +327,8 @@ namespace Water
 
 
 		/// <summary>
-		/// Sets the level of every connector and every group vertex to zero at once; it does not
-		/// write the mesh back.
+		/// Sets the level of every connector and every group vertex to zero at once, and writes the
+		/// mesh back so that groups the drain did not lower are emptied too.
 		/// </summary>
 		private void ApplyDrainFinal()
         {
@@ -347,6 +347,7 @@ namespace Water
 			for (int gr = 0, i = 0; gr < vertexGroups.Length; )
 			{
 				vertices[vertexGroups[gr][i]].y = 0f;
+				vertexColors[vertexGroups[gr][i]].a = CalcWaterAlpha(0f);
 
 				if (i == vertexGroups[gr].Length - 1)
 				{
@@ -359,6 +360,9 @@ namespace Water
 				++gr;
 				++i;
 			}
+
+			mesh.vertices = vertices;
+			mesh.colors = vertexColors;
 		}
 
 		//  ---------------  анимация заполнения вертексов по порядку ---------

@@ -13,6 +13,8 @@ namespace UnityEngine
     public struct LayerMask
     {
         public int value;
+
+        public static implicit operator int(LayerMask mask) => mask.value;
     }
 
     public struct Ray
@@ -39,5 +41,7 @@ namespace UnityEngine
             hitInfo = default;
             return false;
         }
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) => Raycast(ray, out hitInfo, maxDistance);
     }
 }

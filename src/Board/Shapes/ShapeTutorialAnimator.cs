@@ -17,6 +17,7 @@ namespace Board.Shapes
 
 		public void StartPulseAnimation()
 		{
+			continuePulse = true;
 			StopOldAndStartNew();
 		}
 
@@ -55,15 +56,15 @@ namespace Board.Shapes
 			float startLightAtten = mat.GetFloat("_LightAttenuation");
 
 			float progress = 0f;
-			// The cycle length is the time of the curve's last key, and Evaluate receives progress
-			// divided by it, a value from 0 to 1.
+			// The cycle length is the time of the curve's last key, and Evaluate receives progress,
+			// a value from 0 to that time.
 			float duration = Style.Instance.style.tutorialPulseCurve.keys[Style.Instance.style.tutorialPulseCurve.keys.Length - 1].time;
 
 			while (progress < duration)
 			{
 				progress += Time.smoothDeltaTime;
 
-				float attenuationMultiplier = Style.Instance.style.tutorialPulseCurve.Evaluate(progress / duration);
+				float attenuationMultiplier = Style.Instance.style.tutorialPulseCurve.Evaluate(progress);
 
 				mat.SetFloat("_LightAttenuation", startLightAtten * attenuationMultiplier);
 
