@@ -24,7 +24,7 @@ public class AdManager : MonoBehaviour
     /// <summary>
     /// Players whose region is in this list get ad requests with npa set to "1".
     /// </summary>
-    string[] GDPRRegions = new string[] { "BE", "EL", "LT", "PT", "BG", "ES", "LU", "RO", "CZ", "FR", "HU", "SI", "DK", "HR", "MT", "SK", "DE", "IT", "NL", "FI", "EE", "CY", "AT", "SE", "IE", "LV", "PL", "UK", "CH", "NO", "IS", "LI"};
+    string[] GDPRRegions = new string[] { "BE", "GR", "LT", "PT", "BG", "ES", "LU", "RO", "CZ", "FR", "HU", "SI", "DK", "HR", "MT", "SK", "DE", "IT", "NL", "FI", "EE", "CY", "AT", "SE", "IE", "LV", "PL", "GB", "CH", "NO", "IS", "LI"};
     public FirebaseRemoteControlInit FirebaseRC;
     long adsDelay;
     long adsDelayFirstStart;
@@ -125,6 +125,7 @@ public class AdManager : MonoBehaviour
         {
             bannerView.Hide();
             bannerView.Destroy();
+            bannerView = null;
         }
     }
 
@@ -188,7 +189,13 @@ public class AdManager : MonoBehaviour
     void RequestInterstitial()
     {
         Debug.Log("RequestInterstitial");
-        // A new ad object is created on every request, and HandleAdClosed is attached to each one.
+        // A new ad object is created on every request, and HandleAdClosed is attached to each one;
+        // the previous one is detached and destroyed first.
+        if (interstitial is object)
+        {
+            interstitial.OnAdClosed -= HandleAdClosed;
+            interstitial.Destroy();
+        }
         interstitial = new InterstitialAd(adUnitIdInterstitial);
         request = new AdRequest.Builder()
             .AddKeyword("game")
@@ -247,8 +254,7 @@ public class AdManager : MonoBehaviour
         if (bannerView is object)
             bannerView.Destroy();
 
-        // Only the handler on the latest interstitial is detached, since earlier ones are no
-        // longer referenced.
+        // Only the latest interstitial is left; earlier ones were detached when replaced.
         if(interstitial is object)
             interstitial.OnAdClosed -= HandleAdClosed;
         

@@ -49,12 +49,13 @@ public class AnimatableObject : MonoBehaviour
 
     /// <summary>
     /// Coroutines can't start on an inactive object, so Hide does nothing then and the object keeps
-    /// its current look.
+    /// its current look. A Show or Hide stops the one still running, so the two never overlap.
     /// </summary>
     public void Hide()
     {
         if (this.gameObject.activeInHierarchy)
         {
+            StopAllCoroutines();
             StartCoroutine(MakeVisible(false));
         }                 
     }
@@ -64,6 +65,7 @@ public class AnimatableObject : MonoBehaviour
         
         if (this.gameObject.activeInHierarchy)
         {
+            StopAllCoroutines();
             StartCoroutine(MakeVisible(true));
         }     
     }

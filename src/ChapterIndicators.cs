@@ -78,9 +78,8 @@ public class ChapterIndicators : MonoBehaviour
 		indicatorsNormalState[chapter].color = transparent;
 		indicatorsNormalState[chapter].transform.localScale = selectedScale;
 		Vector3 targetPosition = this.transform.localPosition;
-		// Uses the world x of the indicator here, while the animated path uses its local x; the
-		// two agree only when the parents add no offset or scale.
-		targetPosition.x = originalPos.x - indicators[chapter].transform.position.x;
+		// Uses the local x of the indicator, as the animated path does.
+		targetPosition.x = originalPos.x - indicators[chapter].transform.localPosition.x;
 		this.transform.localPosition = targetPosition;
 	}
 

@@ -43,10 +43,6 @@ public class FirebaseRemoteControlInit : MonoBehaviour
             InitializeFirebase();
         }
 
-        // The fetch starts right after the fix is requested, without waiting for it. So it may run
-        // before the defaults below are set, when dependencies were missing.
-        FetchData();
-        
         yield return null;
     }
 
@@ -57,7 +53,7 @@ public class FirebaseRemoteControlInit : MonoBehaviour
 
     /// <summary>
     /// This runs as a task continuation, so FetchCompleteSuccess handlers may run off the main
-    /// thread and before ActivateFetched below.
+    /// thread; they run after ActivateFetched below, so they read the fetched values.
     /// </summary>
     private void FetchComplete(System.Threading.Tasks.Task fetchTask)
     {
@@ -81,11 +77,6 @@ public class FirebaseRemoteControlInit : MonoBehaviour
             {
                 Debug.Log("Fetch completed successfully!");
             }
-
-            if(FetchCompleteSuccess != null)
-            {
-                FetchCompleteSuccess();
-            }
         }
 
         var info = FirebaseRemoteConfig.Info;
@@ -95,6 +86,10 @@ public class FirebaseRemoteControlInit : MonoBehaviour
                 // Fetched values only replace the active ones after this call. Failed or pending
                 // fetches keep the defaults or the values activated earlier.
                 FirebaseRemoteConfig.ActivateFetched();
+                if(FetchCompleteSuccess != null)
+                {
+                    FetchCompleteSuccess();
+                }
                 if (debug)
                 {
                     Debug.Log(string.Format("Remote data loaded and ready (last fetch time {0}).",
@@ -140,6 +135,7 @@ public class FirebaseRemoteControlInit : MonoBehaviour
         defaults.Add("adsDelay", 0);
 
         FirebaseRemoteConfig.SetDefaults(defaults);
-       
+        // The fetch starts once the dependencies are available and the defaults are set.
+        FetchData();
     }
 }

@@ -4,7 +4,7 @@
  * awaits any loading coroutine, loads the new scene additively and fades back in.
  * LoadSceneAndSetActive shows a percentage in progressText and, through a one-shot sceneLoaded
  * handler, makes the new scene active and starts the fade-in. Fade and FadeAndLoadScene share
- * isFading, so a switch requested during a fade is ignored. Other systems hook in through
+ * isFading, so a switch requested during a fade or a switch is ignored. Other systems hook in through
  * BeforeSceneUnload, SceneLoadingInProgressEvent and AfterSceneLoad.
  */
 using System;
@@ -100,6 +100,8 @@ public class SceneController : MonoBehaviour
     IEnumerator FadeAndSwitchScenes(string sceneName)
     {
         yield return StartCoroutine(Fade(1f));
+        // Set again for the unload and load, so a switch requested meanwhile is refused too.
+        isFading = true;
 
         Scene scene = SceneManager.GetActiveScene();
         if (BeforeSceneUnload != null)
@@ -193,8 +195,11 @@ public class SceneController : MonoBehaviour
         StartCoroutine(FadingWithWaitCoroutine(finalAlpha, duration));
     }
 
-    void OnApplicationPaused()
+    void OnApplicationPause(bool pauseStatus)
     {
+        // The engine also calls this with false when the app resumes; only a pause is logged.
+        if (!pauseStatus)
+            return;
         Debug.Log("OnApplicationPaused");
         var levelNum = LevelLoader.Instance.LevelNumber;
         var chapterNum = SaveManager.Instance.CurrentChapterNum;

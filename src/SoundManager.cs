@@ -79,7 +79,8 @@ public class SoundManager : MonoBehaviour
             StopEfxAudioSources();
             StartCoroutine(FadeOut(WaterFallSource, 5));
             StartCoroutine(FadeOut(EfxSource, 5));
-            StartCoroutine(FadeOut(MusicSource, 5));
+            // Stored so that the music fade-in below stops it when sound is turned on again.
+            musicCoroutine = StartCoroutine(FadeOut(MusicSource, 5));
             StartCoroutine(FadeOut(AqueductsSource, 5));
             soundOn = false;
         }

@@ -400,8 +400,13 @@ public class JobsTests : Play, IDisposable
         Assert.Equal("Menu", Scene);
 
         OpenLevel(1, 0);
-        Click("UI/Menu", 8);
+        Engine.Click(Find("UI/Menu"));
+        Until(() => Fader == 1f);
+        // A second switch asked for once the screen is black is refused.
+        Engine.Key(KeyCode.Escape);
+        Engine.Run(8);
         Assert.Equal("Menu", Scene);
+        Assert.Equal(2, SceneManager.sceneCount);
 
         OpenLevel(1, 0);
         Click("UI/BackButton", 8);
@@ -533,6 +538,11 @@ public class JobsTests : Play, IDisposable
         Assert.False(ChapterOpen(2));
         Assert.True(Find("UnlockButtons").activeSelf);
         Assert.Equal(new[] { "0.99", "1.99", "2.99", "4.99", "0" }, Enumerable.Range(0, 5).Select(Price));
+        // Showing the row again while it still fades out leaves it shown.
+        Click("MenuButtons/NoAds", 2);
+        Click("MenuButtons/NoAds", 0.3f);
+        Click("MenuButtons/NoAds", 3);
+        Assert.True(PayButton(0).GetComponent<SpriteRenderer>().enabled);
 
         Click("Chapters/Next", 2);
         Click("Chapters/Next", 2);
@@ -602,7 +612,7 @@ public class JobsTests : Play, IDisposable
         CultureInfo culture = CultureInfo.CurrentCulture;
         try
         {
-            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            CultureInfo.CurrentCulture = new CultureInfo("en-GB");
             Returning(new[] { P, O });
             OpenLevel(0, 0);
             Taps(6, 10);
@@ -625,6 +635,12 @@ public class JobsTests : Play, IDisposable
             Assert.False(Find("UI/CommercialBreak/Text").activeSelf);
             Assert.True(Interactable("Restart"));
             Saw(" shown at Top");
+
+            // The next request releases the shown ad.
+            Click("GameOverDialog/Restart", 6);
+            Taps(6, 10);
+            Won();
+            Assert.Contains(log.ToString().Split('\n'), l => l.StartsWith("[Ads] interstitial") && l.TrimEnd().EndsWith(" destroyed"));
         }
         finally
         {

@@ -90,7 +90,7 @@ namespace UI
         }
 
         /// <summary>
-        /// Fades over 2 s; when shown, the normal sprite returns to its current alpha and the
+        /// Fades over 2 s; when shown, the normal sprite returns to the style's normal alpha and the
         /// pressed sprite ends transparent.
         /// </summary>
         IEnumerator MakeVisible(bool visible)
@@ -102,7 +102,7 @@ namespace UI
 
             float time = 0f;
             float duration = 2f;
-            float newAlpha = visible ? normalRenderer.color.a : 0f;
+            float newAlpha = visible ? Style.Instance.style.button3DNormal.a : 0f;
 
 
             Color transparent = normalRenderer.color;

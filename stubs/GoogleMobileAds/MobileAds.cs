@@ -82,6 +82,7 @@ namespace GoogleMobileAds.Api
     {
         readonly string adUnitId;
         bool loaded;
+        bool destroyed;
 
         public event EventHandler<EventArgs> OnAdClosed;
 
@@ -93,7 +94,15 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request)
         {
             Debug.Log("[Ads] interstitial " + adUnitId + " requested: " + request);
-            Engine.After(MobileAds.LoadTime, null, () => loaded = true);
+            Engine.After(MobileAds.LoadTime, null, () => loaded = !destroyed);
+        }
+
+        public void Destroy()
+        {
+            if (destroyed) return;
+            destroyed = true;
+            loaded = false;
+            Debug.Log("[Ads] interstitial " + adUnitId + " destroyed");
         }
 
         public bool IsLoaded()
