@@ -11,10 +11,9 @@ public class AnimatedEnvironment : MonoBehaviour
     }
 
     
-    private void Start()
+    private void OnEnable()
     {
-        // Subscribes in Start but unsubscribes in OnDisable, so re-enabling the object does not
-        // subscribe again.
+        // Subscribes on each enable, as OnDisable unsubscribes.
         GameManager.Instance.GameWinEvent += OnLevelPassed;
         GameManager.Instance.RestartEvent += OnLevelRestart;
         GameManager.Instance.GameLoseEvent += OnLevelLoose;

@@ -22,6 +22,10 @@ public class CloudsParticles : MonoBehaviour {
         // Reads the inspector emission rate so later multipliers scale from it instead of the
         // default 70.
         stockEmissionRate = ps.emission.rateOverTimeMultiplier;
+    }
+
+    // Subscribed on each enable, since OnDisable unsubscribes.
+    void OnEnable() {
         if (GameManager.Instance != null) {
             GameManager.Instance.RestartEvent += OnRestart;
         }

@@ -2,16 +2,17 @@ using UnityEngine;
 
 /// <summary>
 /// Plays confetti on a win only at the last level of a chapter; the win listener is attached per
-/// level load and removed on menu load or disable.
+/// level load and removed on menu load or disable, and the load listeners on each enable.
 /// </summary>
 public class ConfettiController : MonoBehaviour
 {
     public ParticleSystem particleSystem; // show particles effects
-    void Start()
+    void OnEnable()
     {
         if (LevelLoader.Instance != null)
         {
-            // Skipped entirely when LevelLoader is absent at Start, so no effect ever plays.
+            // Skipped entirely when LevelLoader is absent at enable, so no effect plays until the
+            // next enable.
             LevelLoader.Instance.LevelSceneLoadedEvent += OnLevelLoaded;
             LevelLoader.Instance.MenuLoadedEvent += OnMenuLoaded;
         }

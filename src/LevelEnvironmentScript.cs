@@ -9,16 +9,20 @@ public class LevelEnvironmentScript : MonoBehaviour
     private bool wasPassed;
 
     /// <summary>
-    /// Subscribes only when there are animations. An empty array means no win, restart or lose
-    /// events arrive at all.
+    /// Subscribes on each enable, as OnDisable unsubscribes, with or without animations, so the
+    /// UnityEvents fire either way.
     /// </summary>
+    private void OnEnable()
+    {
+        GameManager.Instance.GameWinEvent += OnLevelPassed;
+        GameManager.Instance.RestartEvent += OnLevelRestart;
+        GameManager.Instance.GameLoseEvent += OnLevelLoose;
+    }
+
     private void Start()
     {
         if (animations.Length > 0)
         {
-            GameManager.Instance.GameWinEvent += OnLevelPassed;
-            GameManager.Instance.RestartEvent += OnLevelRestart;
-            GameManager.Instance.GameLoseEvent += OnLevelLoose;
             RewindAnimation();
         }
     }    

@@ -43,8 +43,8 @@ public class MeshOptimizer : MonoBehaviour
                 CombineInstance combine = new CombineInstance();
                 combine.mesh = meshFilters[i].sharedMesh;
                 // Each child's local-to-world matrix bakes world positions into the merged mesh.
-                // That is why this transform is reset to the origin with zero rotation afterwards,
-                // so the mesh is not offset a second time.
+                // That is why this transform is reset to the origin with zero rotation and unit
+                // scale afterwards, so the mesh is not offset or scaled a second time.
                 combine.transform = meshFilters[i].transform.localToWorldMatrix;
                 combineInstances.Add(combine);
                 meshFilters[i].GetComponent<MeshRenderer>().enabled = false;
@@ -59,6 +59,7 @@ public class MeshOptimizer : MonoBehaviour
 
         transform.position = Vector3.zero;
         transform.eulerAngles = Vector3.zero;
+        transform.localScale = Vector3.one;
 
         // Marks this object for static batching. After this it should no longer be moved.
         StaticBatchingUtility.Combine(new GameObject[] { gameObject }, gameObject);
@@ -144,7 +145,7 @@ public class MeshOptimizer : MonoBehaviour
                 Vector3 to = newVertices[buckets[x, y, z][j]] - oldVertices[i];
                 // The first stored vertex within range is used, so the result depends on the order
                 // of the vertices.
-                if (Vector3.SqrMagnitude(to) < threshold)
+                if (Vector3.SqrMagnitude(to) < threshold * threshold)
                 {
                     newIndex = buckets[x, y, z][j];
                     break;

@@ -60,13 +60,17 @@ public class SheepBehaviour : MonoBehaviour
         {
             // If canWalk is set, the sheep switches between walking and standing. Otherwise it
             // always stands.
+            var wasWalking = letsWalk;
             letsWalk = canWalk ? !letsWalk : canWalk;
             // Range is exclusive for whole numbers, so walking lasts 4 to 7 seconds and standing
             // lasts 12 to 23.
             var timeToWalkOrStop = (float)Random.Range(letsWalk ? 4 : 12, letsWalk ? 8 : 24);
             animator.ResetTrigger(letsWalk ? stopHash : canWalkHash);
             animator.SetTrigger(letsWalk ? canWalkHash : stopHash);
-            StartCoroutine(Turn(0f, false));
+            // A stand that follows a stand keeps the turn chain already running, so only one chain
+            // turns the sheep.
+            if (letsWalk || wasWalking)
+                StartCoroutine(Turn(0f, false));
             yield return new WaitForSeconds(timeToWalkOrStop);
         }
     }

@@ -813,6 +813,19 @@ public class JobsTests : Play, IDisposable
         Engine.Run(1);
         Assert.NotEqual(waves, water.GetVector("_WaveOffset"));
         Assert.NotEqual(mill, Find("Watermill").transform.rotation);
+
+        // A sheep that may not walk turns with pauses, however long it stands.
+        Transform sheep = Find("Sheep").transform;
+        sheep.GetComponent<SheepBehaviour>().canWalk = false;
+        Engine.Run(150);
+        int turning = 0;
+        for (int i = 0; i < 600; i++)
+        {
+            float z = sheep.localEulerAngles.z;
+            Engine.Step();
+            if (z != sheep.localEulerAngles.z) turning++;
+        }
+        Assert.InRange(turning, 0, 450);
     }
 
     [Fact]

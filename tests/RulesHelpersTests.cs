@@ -17,6 +17,7 @@ public class RulesHelpersTests : Rules
         Assert.Equal(v, pg_Enum.AxisMask(v, (Axis)99));
         Assert.Equal(v, pg_Enum.InverseAxisMask(v, (Axis)99));
         Assert.Equal(0.025399987f, pg_Enum.SnapUnitValue(SnapUnit.Inch));
+        Assert.Equal(0.9144f, pg_Enum.SnapUnitValue(SnapUnit.Yard));
         Assert.Equal(5f, pg_Enum.SnapUnitValue(SnapUnit.Parsec));
         Assert.Equal(1f, pg_Enum.SnapUnitValue((SnapUnit)99));
         Assert.Equal(9f, v.Sum());
@@ -46,8 +47,9 @@ public class RulesHelpersTests : Rules
         Assert.Same(streams, hills.GetComponent<MeshRenderer>().additionalVertexStreams);
     }
 
-    // Buckets of 0.5: vertex 3 lies within the threshold of vertex 1 and is welded to it; 4 and 5 are
-    // as close but on two sides of a bucket edge, so both stay.
+    // Buckets of 0.5, threshold 0.02: vertex 3 lies 0.01 from vertex 1 and is welded to it; 4 and 5
+    // are as close but on two sides of a bucket edge, so both stay; 6 lies 0.1 from vertex 0, beyond
+    // the threshold, and stays.
     [Fact]
     public void AutoWeldMergesCloseVerticesInABucketAndRemapsTriangles()
     {
@@ -56,16 +58,16 @@ public class RulesHelpersTests : Rules
             vertices = new[]
             {
                 new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 0, 1),
-                new Vector3(1.01f, 0, 0), new Vector3(0.49f, 0, 1), new Vector3(0.51f, 0, 1)
+                new Vector3(1.01f, 0, 0), new Vector3(0.49f, 0, 1), new Vector3(0.51f, 0, 1), new Vector3(0, 0, 0.1f)
             }
         };
-        mesh.triangles = new[] { 0, 1, 2, 3, 2, 0, 4, 5, 2 };
-        mesh.colors = new Color[6];
+        mesh.triangles = new[] { 0, 1, 2, 3, 2, 0, 4, 5, 2, 6, 0, 2 };
+        mesh.colors = new Color[7];
 
-        Assert.Same(mesh, MeshOptimizer.AutoWeld(mesh, 0.001f, 0.5f));
-        Assert.Equal(new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 0, 1), new Vector3(0.49f, 0, 1), new Vector3(0.51f, 0, 1) }, mesh.vertices);
-        Assert.Equal(new[] { 0, 1, 2, 1, 2, 0, 3, 4, 2 }, mesh.triangles);
+        Assert.Same(mesh, MeshOptimizer.AutoWeld(mesh, 0.02f, 0.5f));
+        Assert.Equal(new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 0, 1), new Vector3(0.49f, 0, 1), new Vector3(0.51f, 0, 1), new Vector3(0, 0, 0.1f) }, mesh.vertices);
+        Assert.Equal(new[] { 0, 1, 2, 1, 2, 0, 3, 4, 2, 5, 0, 2 }, mesh.triangles);
         Assert.Empty(mesh.colors);
-        Assert.Equal(5, mesh.normals.Length);
+        Assert.Equal(6, mesh.normals.Length);
     }
 }

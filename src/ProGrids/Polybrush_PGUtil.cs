@@ -82,7 +82,7 @@ namespace ProGrids
 					return 0.30480000001582100000f;
 
 				case SnapUnit.Yard:
-					return 1.09361000001355000000f;
+					return 0.9144f;
 
 				case SnapUnit.Parsec:
 					return 5f;
