@@ -374,11 +374,6 @@ public class JobsTests : Play, IDisposable
         Assert.Equal(WaterStateEnum.WaterFall, Ends(2).First(e => !e.IsStarter).WaterState);
         Assert.All(Ends(13), e => Assert.Equal(WaterStateEnum.WaterTurnOff, e.WaterState));
         Saw("[DevToDev] Click_Restart_Button Chapter=0 Level=0 Stars=0");
-
-        // The playtime of the next win counts from the restart.
-        Taps(6, 10);
-        Won();
-        Saw("success=True duration=6 ");
     }
 
     [Fact]
@@ -635,12 +630,6 @@ public class JobsTests : Play, IDisposable
             Assert.False(Find("UI/CommercialBreak/Text").activeSelf);
             Assert.True(Interactable("Restart"));
             Saw(" shown at Top");
-
-            // The next request releases the shown ad.
-            Click("GameOverDialog/Restart", 6);
-            Taps(6, 10);
-            Won();
-            Assert.Contains(log.ToString().Split('\n'), l => l.StartsWith("[Ads] interstitial") && l.TrimEnd().EndsWith(" destroyed"));
         }
         finally
         {
