@@ -174,6 +174,9 @@ public class ConnectionManager : MonoBehaviour
         InitConnections();
     }
 
+    /// <summary>
+    /// A connector of a single-exit piece belongs to no group and stands alone in a group of one.
+    /// </summary>
     private List<ModuleConnector> FindGroupWith(ModuleConnector connector)
     {
         for (int i = 0; i < groupsList.Count; i++)
@@ -187,7 +190,7 @@ public class ConnectionManager : MonoBehaviour
             }
         }
 
-        return null;
+        return new List<ModuleConnector> { connector };
     }
 
     /// <summary>
@@ -213,8 +216,8 @@ public class ConnectionManager : MonoBehaviour
     /// </summary>
     private void FindPathFrom(ModuleConnector connector)
     {
-        // A connector of a single-exit piece belongs to no group and stands alone, ending the walk.
-        var group = FindGroupWith(connector) ?? new List<ModuleConnector> { connector };
+        // A connector of a single-exit piece stands alone in its group, so the walk ends there.
+        var group = FindGroupWith(connector);
         for (int j = 0; j < group.Count; j++)
         {
             if (!FindSimilarConnector(group[j], path))
@@ -240,7 +243,7 @@ public class ConnectionManager : MonoBehaviour
     /// </summary>
     private void FindFinalModuleFrom(ModuleConnector connector)
     {
-        var group = FindGroupWith(connector) ?? new List<ModuleConnector> { connector };
+        var group = FindGroupWith(connector);
         for (int j = 0; j < group.Count; j++)
         {
             if (group[j].IsFinal)
