@@ -140,7 +140,7 @@ public class BoardManager : MonoBehaviour {
         if (boardHolder != null) {
             ToEmptyBoard ();
         } else {
-			boardHolder = Instantiate(SingletonPattern<Style>.Instance.style.boardPrefab, Vector3.zero, Quaternion.identity).transform;
+			boardHolder = Instantiate(Style.Instance.style.boardPrefab, Vector3.zero, Quaternion.identity).transform;
         }
 
         // Cols and Rows must be set before the alignment offset is read, or the cells are centred

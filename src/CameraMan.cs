@@ -90,18 +90,18 @@ public class CameraMan : MonoBehaviour {
         if (IsInStockPosition() == false)
             to = startCameraPos;
         // Zooms to 4.6 under the clouds, the size AfterLevelLoad then starts from.
-        StopOldAndStartNew(MoveCamera(mainCamera, mainCamera.transform.position, to, mainCamera.orthographicSize, AdjustFloatToScreen(4.6f), animationCurveIn, SingletonPattern<Style>.Instance.style.cameraAnimDuration));
+        StopOldAndStartNew(MoveCamera(mainCamera, mainCamera.transform.position, to, mainCamera.orthographicSize, AdjustFloatToScreen(4.6f), animationCurveIn, Style.Instance.style.cameraAnimDuration));
     }
 
     public void BeforeBackToMenu() {
         cloudsParticles.StartParticles();
-        StopOldAndStartNew(MoveCamera(mainCamera, mainCamera.transform.position, mainCamera.transform.position, mainCamera.orthographicSize, AdjustFloatToScreen(4.6f), animationCurveIn, SingletonPattern<Style>.Instance.style.cameraAnimDuration));
+        StopOldAndStartNew(MoveCamera(mainCamera, mainCamera.transform.position, mainCamera.transform.position, mainCamera.orthographicSize, AdjustFloatToScreen(4.6f), animationCurveIn, Style.Instance.style.cameraAnimDuration));
     }
 
     public void OnLevelPassed() {
         float delay = 0;
         Vector3 to = mainCamera.transform.position;
-        float duration = SingletonPattern<Style>.Instance.style.cameraAnimDuration;
+        float duration = Style.Instance.style.cameraAnimDuration;
         AnimationCurve curve = AnimationCurve.EaseInOut(0, 0, 1, 1);
         if (LevelLoader.Instance.IsTheFinalOfAChapter) {
 
@@ -110,7 +110,7 @@ public class CameraMan : MonoBehaviour {
             curve = AnimationCurve.EaseInOut(0, 0, 1, 1);
             // The chapter finale pans farther and slower (2.5x) and holds the clouds for three
             // dialog delays.
-            delay = (SingletonPattern<Style>.Instance.style.dialogDelay)*3f;
+            delay = (Style.Instance.style.dialogDelay)*3f;
         }
         cloudsParticles.StartCoroutine(cloudsParticles.StartParticlesForDialog(delay));
         StopOldAndStartNew(MoveCamera(mainCamera, mainCamera.transform.position, to, mainCamera.orthographicSize, AdjustFloatToScreen(4.2f), curve, duration));
@@ -128,13 +128,13 @@ public class CameraMan : MonoBehaviour {
             }
             if (mainCamera != null)
             {
-                StopOldAndStartNew(MoveCamera(mainCamera, mainCamera.transform.position, to, AdjustFloatToScreen(4.6f), AdjustFloatToScreen(5.5f), animationCurveOut, SingletonPattern<Style>.Instance.style.cameraAnimDuration));
+                StopOldAndStartNew(MoveCamera(mainCamera, mainCamera.transform.position, to, AdjustFloatToScreen(4.6f), AdjustFloatToScreen(5.5f), animationCurveOut, Style.Instance.style.cameraAnimDuration));
             }
         }
         else if (sceneName.Equals("LevelScene")) {
             mainCamera.transform.position = startCameraPos;
             if (mainCamera != null) {
-                StopOldAndStartNew(MoveCamera(mainCamera, mainCamera.transform.position, mainCamera.transform.position, AdjustFloatToScreen(4.6f), AdjustFloatToScreen(3.6f), animationCurveOut, SingletonPattern<Style>.Instance.style.cameraAnimDuration));
+                StopOldAndStartNew(MoveCamera(mainCamera, mainCamera.transform.position, mainCamera.transform.position, AdjustFloatToScreen(4.6f), AdjustFloatToScreen(3.6f), animationCurveOut, Style.Instance.style.cameraAnimDuration));
             }
         }
 
@@ -146,7 +146,7 @@ public class CameraMan : MonoBehaviour {
         if (mainCamera != null) {
             // Returns to the position saved when the last move started, undoing the level-passed
             // pan.
-            StopOldAndStartNew(MoveCamera(mainCamera, mainCamera.transform.position, cameraLastPos, mainCamera.orthographicSize, AdjustFloatToScreen(3.6f), animationCurveOut, SingletonPattern<Style>.Instance.style.cameraAnimDuration));
+            StopOldAndStartNew(MoveCamera(mainCamera, mainCamera.transform.position, cameraLastPos, mainCamera.orthographicSize, AdjustFloatToScreen(3.6f), animationCurveOut, Style.Instance.style.cameraAnimDuration));
         }
 
         cloudsParticles.AdjustForTransition();
@@ -204,10 +204,10 @@ public class CameraMan : MonoBehaviour {
         if (direction) {
             Vector3 globalNoAdsPosition = mainCamera.transform.position;
             globalNoAdsPosition.z = zPosForNoAdsButton;
-            StopOldAndStartNew(MoveCamera(mainCamera, mainCamera.transform.position, globalNoAdsPosition, mainCamera.orthographicSize, mainCamera.orthographicSize, animationCurveOut, SingletonPattern<Style>.Instance.style.cameraAnimDuration / 3));
+            StopOldAndStartNew(MoveCamera(mainCamera, mainCamera.transform.position, globalNoAdsPosition, mainCamera.orthographicSize, mainCamera.orthographicSize, animationCurveOut, Style.Instance.style.cameraAnimDuration / 3));
         }
         else {
-            StopOldAndStartNew(MoveCamera(mainCamera, mainCamera.transform.position, startCameraPos, mainCamera.orthographicSize, mainCamera.orthographicSize, animationCurveOut, SingletonPattern<Style>.Instance.style.cameraAnimDuration / 3));
+            StopOldAndStartNew(MoveCamera(mainCamera, mainCamera.transform.position, startCameraPos, mainCamera.orthographicSize, mainCamera.orthographicSize, animationCurveOut, Style.Instance.style.cameraAnimDuration / 3));
         }
     }
 

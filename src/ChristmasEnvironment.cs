@@ -13,7 +13,7 @@ public class ChristmasEnvironment : MonoBehaviour
         var list = GetComponentsInChildren<MeshRenderer>();
         for (int i = 0; i < list.Length; i++)
         {
-            if (SingletonPattern<SeasonsManager>.Instance.Season == Seasons.Christmas)
+            if (SeasonsManager.Instance.Season == Seasons.Christmas)
             {
                 list[i].gameObject.SetActive(true);
                 list[i].gameObject.isStatic = true;
@@ -26,7 +26,7 @@ public class ChristmasEnvironment : MonoBehaviour
         // Also sets every direct child, so non-mesh children follow the season too.
         for(int i = 0; i < transform.childCount; i++)
         {
-            transform.GetChild(i).gameObject.SetActive(SingletonPattern<SeasonsManager>.Instance.Season == Seasons.Christmas);
+            transform.GetChild(i).gameObject.SetActive(SeasonsManager.Instance.Season == Seasons.Christmas);
         }
     }
 }

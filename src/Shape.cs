@@ -133,8 +133,8 @@ public class Shape : AbstractShape {
         if (rotating == false) {
             // Notifies the power manager on every accepted click, even when StartRotating then
             // declines the turn.
-            if(SingletonPattern<PowerManager>.Instance !=null)
-                SingletonPattern<PowerManager>.Instance.Action();
+            if(PowerManager.Instance !=null)
+                PowerManager.Instance.Action();
             StartRotating();
         }
     }
@@ -144,7 +144,7 @@ public class Shape : AbstractShape {
     /// kept exactly: a curve ending at 1 gives 90 degrees, negated on undo.
     /// </summary>
     protected IEnumerator Rotation() {
-        float duration = SingletonPattern<Style>.Instance.style.rotationDuration;
+        float duration = Style.Instance.style.rotationDuration;
         float elapsed = 0;
 
         Vector3 rotation = transform.localEulerAngles;
@@ -159,11 +159,11 @@ public class Shape : AbstractShape {
             // Clamps so the last frame lands exactly on the curve's end value.
             if (elapsed > duration)
                 elapsed = duration;
-            float rotationProgress = SingletonPattern<Style>.Instance.style.rotationCurve.Evaluate(Mathf.Clamp01(elapsed / duration)) * 90 * (performingUndo ? -1 : 1);
+            float rotationProgress = Style.Instance.style.rotationCurve.Evaluate(Mathf.Clamp01(elapsed / duration)) * 90 * (performingUndo ? -1 : 1);
             rotation.y += rotationProgress - prevRotationProgress;
             transform.localEulerAngles = rotation;
 
-            float displacementProgress = SingletonPattern<Style>.Instance.style.liftCurve.Evaluate(Mathf.Clamp01(elapsed / duration)) * SingletonPattern<Style>.Instance.style.liftHeight;
+            float displacementProgress = Style.Instance.style.liftCurve.Evaluate(Mathf.Clamp01(elapsed / duration)) * Style.Instance.style.liftHeight;
             displacement.y += displacementProgress - prevDisplacement;
             transform.localPosition = displacement;
 
@@ -174,7 +174,7 @@ public class Shape : AbstractShape {
             spriteAO.transform.position = tmpPosAO;
 
             Color tmpColorAO = spriteAO.color;
-            tmpColorAO.a = SingletonPattern<Style>.Instance.style.AOAlphaCurve.Evaluate(Mathf.Clamp01(elapsed / duration));
+            tmpColorAO.a = Style.Instance.style.AOAlphaCurve.Evaluate(Mathf.Clamp01(elapsed / duration));
             spriteAO.color = tmpColorAO;
 
             prevRotationProgress = rotationProgress;

@@ -33,7 +33,7 @@ public class UnlockPurchaseButton : MonoBehaviour
 
     public void OnMouseDown()
     {
-        VoxelBusters.DesignPatterns.SingletonPattern<PowerManager>.Instance.PermanentAction();
+        PowerManager.Instance.PermanentAction();
         pressedRenderer.gameObject.SetActive(true);
         if (animation != null) StopCoroutine(animation);
         animation = Transaction(true);
@@ -111,15 +111,15 @@ public class UnlockPurchaseButton : MonoBehaviour
         Color transparent = new Color(normalColor.r, normalColor.g, normalColor.b, 0f);
 
         Vector3 newPos = originalPos;
-        newPos.z -= VoxelBusters.DesignPatterns.SingletonPattern<Style>.Instance.style.deltaPress;
+        newPos.z -= Style.Instance.style.deltaPress;
         float curve = 0f;
 
         while (direction && time < 1 || time < 2 && !direction)
         {
-            time += Time.smoothDeltaTime / VoxelBusters.DesignPatterns.SingletonPattern<Style>.Instance.style.buttonsAnimDuration;
-            curve = VoxelBusters.DesignPatterns.SingletonPattern<Style>.Instance.style.buttonsCurve.Evaluate(time);
+            time += Time.smoothDeltaTime / Style.Instance.style.buttonsAnimDuration;
+            curve = Style.Instance.style.buttonsCurve.Evaluate(time);
 
-            pressedRenderer.color = Color.Lerp(transparent, VoxelBusters.DesignPatterns.SingletonPattern<Style>.Instance.style.button3DPressed / 2, 1f - curve);
+            pressedRenderer.color = Color.Lerp(transparent, Style.Instance.style.button3DPressed / 2, 1f - curve);
             transform.localPosition = Vector3.Lerp(originalPos, newPos, 1f - curve);
             yield return null;
         }
