@@ -239,12 +239,12 @@ public class AdManager : MonoBehaviour
         }
     }
 
-    private void HandleAdClosed(object obj, EventArgs args)
+    private void HandleAdClosed(object sender, EventArgs args)
     {
         AdClosedEvent?.Invoke();
     }
 
-    private void HandleAdFailedToLoad(object obj, EventArgs args)
+    private void HandleAdFailedToLoad(object sender, EventArgs args)
     {
 
     }

@@ -81,11 +81,11 @@ public class BoardBatching : MonoBehaviour
         vertices = meshFilter.sharedMesh.vertices;
         normals = meshFilter.sharedMesh.normals;
     }
-    public void RotateShapeMesh(GameObject objectToRemove, bool cw)
+    public void RotateShapeMesh(GameObject objectToRotate, bool cw)
     {
         if (boardBatching)
         {
-            IEnumerator anim = RotationAnim(objectToRemove, cw);
+            IEnumerator anim = RotationAnim(objectToRotate, cw);
             StartCoroutine(anim);
         }
     }
@@ -114,10 +114,10 @@ public class BoardBatching : MonoBehaviour
             if (elapsed > duration)
                 elapsed = duration;
 
-            float rotProgrssTemp = Style.Instance.style.rotationCurve.Evaluate(Mathf.Clamp01(elapsed / duration)) * 90 * (cw ? 1 : -1);
+            float rotProgressTemp = Style.Instance.style.rotationCurve.Evaluate(Mathf.Clamp01(elapsed / duration)) * 90 * (cw ? 1 : -1);
             // Each frame rotates by only the change since the last frame, because the vertices
             // already carry earlier rotations.
-            rot.y = rotProgrssTemp - prevRotProgress;
+            rot.y = rotProgressTemp - prevRotProgress;
 
             float displaceProgressTemp = Style.Instance.style.liftCurve.Evaluate(Mathf.Clamp01(elapsed / duration)) * Style.Instance.style.liftHeight;
             displacement.y = displaceProgressTemp - prevDisplacement;
@@ -135,7 +135,7 @@ public class BoardBatching : MonoBehaviour
             meshFilter.sharedMesh.vertices = vertices;
             meshFilter.sharedMesh.normals = normals;
 
-            prevRotProgress = rotProgrssTemp;
+            prevRotProgress = rotProgressTemp;
             prevDisplacement = displaceProgressTemp;
             yield return null;
         }

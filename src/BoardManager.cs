@@ -322,7 +322,7 @@ public class BoardManager : MonoBehaviour {
     }
 
     //LayoutObjectAtRandom accepts an array of game objects to choose from along with a minimum and maximum range for the number of objects to create.
-    void LayoutObjectAtRandom (GameObject[] array, int min, int max) {
+    void LayoutObjectAtRandom (GameObject[] tileArray, int min, int max) {
         //Choose a random number of objects to instantiate within the minimum and maximum limits
         int objectCount = Random.Range (min, max + 1);
 
@@ -333,7 +333,7 @@ public class BoardManager : MonoBehaviour {
             Vector3 randomPosition = RandomPosition ();
 
             //Choose a random tile from tileArray and assign it to tileChoice
-            GameObject tileChoice = array[Random.Range (0, array.Length)];
+            GameObject tileChoice = tileArray[Random.Range (0, tileArray.Length)];
 
             //Instantiate tileChoice at the position returned by RandomPosition with no change in rotation
             Instantiate (tileChoice, randomPosition, Quaternion.identity);

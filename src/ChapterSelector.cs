@@ -27,7 +27,7 @@ public class ChapterSelector : MonoBehaviour
 	private bool 	isInTransition;
 	private int 	prevSelectedChapter;
 	
-	public delegate void ChapterSelectDelegate(int chaperNumber);
+	public delegate void ChapterSelectDelegate(int chapterNumber);
 	public event ChapterSelectDelegate ChapterSelectEvent;
 
 	void Awake()

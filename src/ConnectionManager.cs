@@ -380,11 +380,11 @@ public class ConnectionManager : MonoBehaviour
             return;
         }
 
-        // Must be kept before path is replaced, since BrakeChain compares the two lists.
+        // Must be kept before path is replaced, since BreakChain compares the two lists.
         oldPath = path;
         path = new List<ModuleConnector>();
         FindPathFrom(zeroConnector);
-        BrakeChain();
+        BreakChain();
     }
 
     private void StartWaterFallFromConnectors(Shape shape)
@@ -436,7 +436,7 @@ public class ConnectionManager : MonoBehaviour
     /// Shuts down connectors that are in exactly one of the old and new paths, and raises
     /// ExitLostEvent when the final exit was among them.
     /// </summary>
-    private void BrakeChain()
+    private void BreakChain()
     {
         Diff = path.Except(oldPath).Union(oldPath.Except(path)).ToList();
         for (int i = 0; i < Diff.Count; i++)

@@ -29,16 +29,16 @@ public class ModuleConnector : MonoBehaviour {
     public bool debug;
 
     private void OnDrawGizmos () {
-        float legth = 0.5f;
+        float length = 0.5f;
         Gizmos.color = Color.blue;
-        Gizmos.DrawLine (transform.position, transform.position + transform.forward * legth);
+        Gizmos.DrawLine (transform.position, transform.position + transform.forward * length);
         Gizmos.color = Color.red;
         // Gizmo shows forward in blue, sideways in red and up in green for checking connector
         // orientation.
-        Gizmos.DrawLine (transform.position, transform.position - transform.right * legth);
-        Gizmos.DrawLine (transform.position, transform.position + transform.right * legth);
+        Gizmos.DrawLine (transform.position, transform.position - transform.right * length);
+        Gizmos.DrawLine (transform.position, transform.position + transform.right * length);
         Gizmos.color = Color.green;
-        Gizmos.DrawLine (transform.position, transform.position + Vector3.up * legth);
+        Gizmos.DrawLine (transform.position, transform.position + Vector3.up * length);
         Gizmos.color = Color.yellow;
         Gizmos.DrawSphere (transform.position, 0.05f);
 

@@ -36,11 +36,11 @@ public class PanAndZoom : MonoBehaviour
                 // Fingers spreading apart make the difference negative, which lowers
                 // orthographicSize and zooms in.
                 float difference = prevMagnitude - currentMagnitude;
-                float fov = orthoZoomSpeed * Time.deltaTime;
+                float step = orthoZoomSpeed * Time.deltaTime;
                 // Skips the zoom step when the two touches nearly coincide.
                 if (currentMagnitude > .5f)
                 {
-                    camera.orthographicSize += difference * fov;
+                    camera.orthographicSize += difference * step;
                 }
                 // Zoom always stays within one unit below and half a unit above the size set by
                 // cameraMan.
@@ -53,12 +53,12 @@ public class PanAndZoom : MonoBehaviour
                 if (Mathf.Abs(Input.GetTouch(0).deltaPosition.x) > 10 || 
                     Mathf.Abs(Input.GetTouch(0).deltaPosition.y) > 10)
                 {
-                    float fov = orthoZoomSpeed * Time.deltaTime;
+                    float step = orthoZoomSpeed * Time.deltaTime;
                     var pos = camera.transform.localPosition;
                     // Panning moves opposite to the finger and stays within one unit of the start
                     // position on each axis.
-                    pos.x = Mathf.Clamp(pos.x - Input.GetTouch(0).deltaPosition.x * fov *2 , stockCameraPos.x - 1, stockCameraPos.x + 1);
-                    pos.y = Mathf.Clamp(pos.y - Input.GetTouch(0).deltaPosition.y * fov * 2, stockCameraPos.y - 1, stockCameraPos.y + 1);
+                    pos.x = Mathf.Clamp(pos.x - Input.GetTouch(0).deltaPosition.x * step *2 , stockCameraPos.x - 1, stockCameraPos.x + 1);
+                    pos.y = Mathf.Clamp(pos.y - Input.GetTouch(0).deltaPosition.y * step * 2, stockCameraPos.y - 1, stockCameraPos.y + 1);
                     camera.transform.localPosition = pos;
                 }
             }

@@ -134,16 +134,16 @@ public class SceneController : MonoBehaviour
             // callback; it removes itself on its first call.
             SceneManager.sceneLoaded += ActivateScene;
             AsyncOperation ao = SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
-            int num = 0;
+            int percent = 0;
             StringBuilder sb = new StringBuilder();
             while (!ao.isDone)
             {
                 // Maps Unity's load progress to a percentage in which 0.89 reads as 100. At
                 // progress 0.45, 45 * 100 / 89 gives 50 with integer division.
-                num = (int)(ao.progress * 100) * 100 / 89;
+                percent = (int)(ao.progress * 100) * 100 / 89;
                 sb.Clear();
                 sb.Append("Loading ");
-                sb.Append(num);
+                sb.Append(percent);
                 progressText.text = sb.ToString();
                 yield return null;
             }

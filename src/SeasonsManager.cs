@@ -97,8 +97,8 @@ public class SeasonsManager : SingletonPattern<SeasonsManager>
 
         // Last year's Christmas is also checked so that early January still counts. With range 30,
         // last year's window runs up to, but excluding, January 9.
-        var lastChistmasDate = christmasDate.AddYears(-1);
-        if (IsDateInRange(christmasDate, christmasRange) || IsDateInRange(lastChistmasDate, christmasRange))
+        var lastChristmasDate = christmasDate.AddYears(-1);
+        if (IsDateInRange(christmasDate, christmasRange) || IsDateInRange(lastChristmasDate, christmasRange))
         {
             season = Seasons.Christmas;
         }

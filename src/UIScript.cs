@@ -43,20 +43,20 @@ public class UIScript : MonoBehaviour {
 
 	}
 	
-	private void OnDebugMsg (string obj) {
+	private void OnDebugMsg (string message) {
 		
 		//Display Debug Message.
-		statusTxt.text = obj;
+		statusTxt.text = message;
 
 	}
 
 	//<summary>
 	//This method will get called whenever sample needs to debug their status.
 	//</summary>
-	private void OnDebugMessage (string obj) {
+	private void OnDebugMessage (string message) {
 
 		//Display Debug Message.
-		statusTxt.text = obj;
+		statusTxt.text = message;
 
 	}
 

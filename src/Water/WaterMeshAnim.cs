@@ -393,8 +393,8 @@ namespace Water
 		// заполняет вершины так, как будто вода полная, мгновенно
 		public void SetFilled()
 		{
-			MeshRenderer MeshRenderer = GetComponent<MeshRenderer>();
-			if (MeshRenderer != null) MeshRenderer.enabled = true;
+			MeshRenderer meshRenderer = GetComponent<MeshRenderer>();
+			if (meshRenderer != null) meshRenderer.enabled = true;
 
 			vertices = mesh.vertices;
             vertexColors = mesh.colors;

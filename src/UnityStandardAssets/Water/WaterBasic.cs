@@ -18,17 +18,17 @@ namespace UnityStandardAssets.Water
             if (!mat)
                 return;
 
-            Vector4 v = mat.GetVector("WaveSpeed");
+            Vector4 waveSpeed = mat.GetVector("WaveSpeed");
             float waveScale = mat.GetFloat("_WaveScale");
 
             // Time slowed 20 times, scaled by _WaveScale and wrapped into the range 0 to 1; for
             // example 0.3 plus 1.2 gives 0.5.
             float t = Time.time / 20f;
 
-            Vector4 offsetClamped = v * (t * waveScale);
-            Vector4 offset = new Vector4(Mathf.Repeat(offsetClamped.x, 1.0f), Mathf.Repeat(offsetClamped.y, 1.0f), Mathf.Repeat(offsetClamped.z, 1.0f), Mathf.Repeat(offsetClamped.w, 1.0f));
+            Vector4 offset = waveSpeed * (t * waveScale);
+            Vector4 offsetClamped = new Vector4(Mathf.Repeat(offset.x, 1.0f), Mathf.Repeat(offset.y, 1.0f), Mathf.Repeat(offset.z, 1.0f), Mathf.Repeat(offset.w, 1.0f));
 
-            mat.SetVector("_WaveOffset", offset);
+            mat.SetVector("_WaveOffset", offsetClamped);
         }
     }
 }
