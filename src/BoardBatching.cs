@@ -85,8 +85,7 @@ public class BoardBatching : MonoBehaviour
     {
         if (boardBatching)
         {
-            IEnumerator anim = RotationAnim(objectToRotate, cw);
-            StartCoroutine(anim);
+            StartCoroutine(RotationAnim(objectToRotate, cw));
         }
     }
 

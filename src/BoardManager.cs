@@ -402,9 +402,7 @@ public class BoardManager : MonoBehaviour {
 
     private GameObject InstantiateCell (GameObject prefab) {
 
-        GameObject obj = Instantiate (prefab);
-
-        return obj;
+        return Instantiate (prefab);
     }
 
     /// <summary>

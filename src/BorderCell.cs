@@ -28,7 +28,7 @@ public class BorderCell
         {
         // Assumes a prefab with the requested shape exists; FirstOrDefault otherwise gives null to
         // Instantiate.
-        var obj = Instantiate(CellPrefabs.FirstOrDefault(c => c.GetComponent<AbstractShape>().ShapeType == Type)) as GameObject;
+        var obj = Instantiate(CellPrefabs.FirstOrDefault(c => c.GetComponent<AbstractShape>().ShapeType == Type));
 
         obj.transform.position = gameObject.transform.position;
         obj.transform.SetParent(gameObject.transform);

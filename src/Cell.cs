@@ -34,7 +34,7 @@ public class Cell
         if(pShapeType != ShapeTypeEnum.Empty)
         {
         // Every entry in CellPrefabs needs a Shape component, or the lookup throws.
-        var obj = Instantiate(CellPrefabs.FirstOrDefault(c => c.GetComponent<Shape>().ShapeType == pShapeType)) as GameObject;
+        var obj = Instantiate(CellPrefabs.FirstOrDefault(c => c.GetComponent<Shape>().ShapeType == pShapeType));
 
         if(obj != null)
         {

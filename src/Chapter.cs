@@ -77,7 +77,7 @@ public class Chapter : MonoBehaviour
 			if(i < lineRenderers.Length)
 			{
 				// Line i is drawn active when button i has a non-negative state.
-				bool state = levelButtons[i].buttonState >= 0 ? true : false;
+				bool state = levelButtons[i].buttonState >= 0;
 				lineRenderers[i].sprite = state ? Style.Instance.style.levelLines[1] : Style.Instance.style.levelLines[0];
 				lineRenderers[i].color = state ? Style.Instance.style.button3DNormal : Style.Instance.style.button3DDisabled;
 			}

@@ -526,8 +526,7 @@ public class ConnectionManager : MonoBehaviour
             var connector = FindTheSameConnector(lst[i], path);
             if (connector != null)
             {
-                var state = connector.WaterState;
-                if (state == WaterStateEnum.WaterFall)
+                if (connector.WaterState == WaterStateEnum.WaterFall)
                 {
                     connector.WaterState = WaterStateEnum.WaterTurnOn;
                     connector.waterFilling.StopWaterFallInstantly(connector);

@@ -278,7 +278,7 @@ public class GameModeManager : MonoBehaviour
 				// Stars come from the share of water left. With a max of 50, 20 or more left (0.4)
 				// gives three stars, and 10 to 19 (0.2) gives two. A max of 0 makes the division
 				// not a number (NaN), which gives one star.
-				float percents = (float)attemptsCount / (float)max;
+				float percents = (float)attemptsCount / max;
 				if (percents >= 0.4f)
 				{
 					state = LevelStateEnum.ThreeStars;
@@ -343,9 +343,9 @@ public class GameModeManager : MonoBehaviour
 		{
 			// This gives the percentage of the limit used. With 10 max and 3 left it is 70.
 			// Casting to int cuts off the fraction, and a negative countdown gives more than 100.
-			return (int)(((float)this.stepsCounterMax - (float)this.StepsCountdown) / (float)this.stepsCounterMax * 100f);
+			return (int)(((float)this.stepsCounterMax - this.StepsCountdown) / this.stepsCounterMax * 100f);
 		}
-		return (int)(((float)this.waterCounterMax - (float)this.WaterCountdown) / (float)this.waterCounterMax * 100f);
+		return (int)(((float)this.waterCounterMax - this.WaterCountdown) / this.waterCounterMax * 100f);
 	}
     #endregion
     

@@ -11,8 +11,7 @@ public class JsonHelper
     public static List<T> FromJson<T>(string json)
     {
         // Expects JSON of the form {"Items":[...]}, matching what ToJson writes.
-        var t = JsonUtility.FromJson<Wrapper<T>>(json);
-        return t.Items;
+        return JsonUtility.FromJson<Wrapper<T>>(json).Items;
     }
 
     public static string ToJson<T>(List<T> list)

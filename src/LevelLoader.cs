@@ -32,7 +32,7 @@ public class LevelLoader : MonoBehaviour
 	}
 
 	[SerializeField]
-	private float delayBeforeLoad = 0E-11F;
+	private float delayBeforeLoad = 0f;
 
 	public delegate void MenuLoadedDelegate();
 	public event MenuLoadedDelegate MenuLoadedEvent;
@@ -152,7 +152,7 @@ public class LevelLoader : MonoBehaviour
 	/// </summary>
 	public LevelScriptableObject Level {
 		get {
-			return Resources.Load<LevelScriptableObject>("Level_" + SaveManager.Instance.CurrentChapterNum + "_" + LevelNumber) as LevelScriptableObject;
+			return Resources.Load<LevelScriptableObject>("Level_" + SaveManager.Instance.CurrentChapterNum + "_" + LevelNumber);
 		}
 	}
 

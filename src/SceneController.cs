@@ -206,7 +206,7 @@ public class SceneController : MonoBehaviour
         // Logs an absolute level number of level + chapter * the current chapter's level count.
         // For example, level 3 in chapter 2 with 10 levels gives 23.
         FirebaseAnalytics.LogEvent("app_quit", "level_number",
-            LevelLoader.Instance.LevelNumber + SaveManager.Instance.CurrentChapterNum * LevelLoader.Instance.chaptersScriptableObj.Chapters[SaveManager.Instance.CurrentChapterNum].levelsCount);
+            levelNum + chapterNum * LevelLoader.Instance.chaptersScriptableObj.Chapters[chapterNum].levelsCount);
 
     }
 }

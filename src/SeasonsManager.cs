@@ -112,13 +112,11 @@ public class SeasonsManager : SingletonPattern<SeasonsManager>
 
     private bool IsDateInRange(System.DateTime date, int range)
     {
-        var rangedDateFirst = date;
         // range / 2 is integer division. Range 30 gives Dec 10 up to, but excluding, Jan 9;
         // Halloween's 14 gives Oct 24 up to, but excluding, Nov 7; an odd 31 also gives 15 days on
         // each side.
-        rangedDateFirst = rangedDateFirst.AddDays(-range / 2);
-        var rangedDateLast = date;
-        rangedDateLast = rangedDateLast.AddDays(range / 2);
+        var rangedDateFirst = date.AddDays(-range / 2);
+        var rangedDateLast = date.AddDays(range / 2);
         return System.DateTime.Today >= rangedDateFirst && System.DateTime.Today < rangedDateLast;
     }
 }

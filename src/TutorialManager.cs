@@ -76,7 +76,7 @@ public class TutorialManager : MonoBehaviour
                 var animator = shape.meshFilter.GetComponent<Board.Shapes.ShapeTutorialAnimator>();
                 if (animator != null)
                 {
-                    animator.GetComponent<Board.Shapes.ShapeTutorialAnimator>().StopImmediatelyPulseAnimation();
+                    animator.StopImmediatelyPulseAnimation();
                     animator.enabled = false;
                 }
             }

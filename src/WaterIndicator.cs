@@ -32,7 +32,7 @@ public class WaterIndicator : Indicator {
         if (count >= 0) {
             // Bar depth is the remaining share, e.g. 3 of 12 gives 0.25; max of zero is not
             // guarded.
-            scale.z = (float)count / (float)max;
+            scale.z = (float)count / max;
             waterIndicator.localScale = scale;
         }
     }

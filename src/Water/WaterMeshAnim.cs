@@ -162,10 +162,8 @@ namespace Water
 							break;
 						}
 
-						{
-							yAtConnectors = connectorY;
-							break;
-						}
+						yAtConnectors = connectorY;
+						break;
 					}
 				}
 				// Example: a neighbour level of 0.5 with yAtFullFilled 2 starts this vertex at 1.
