@@ -453,7 +453,7 @@ public class BoardManager : MonoBehaviour {
                 cells[i].ShapeType != ShapeTypeEnum.TeeFixed) {
 
                 // Random.Range with int bounds excludes the upper bound, so indices run 0 to 3.
-                var angle = rotations[Random.Range (0, 4)];
+                var angle = rotations[Random.Range (0, rotations.Length)];
                 cells[i].transform.Rotate (0, angle, 0);
 
             }

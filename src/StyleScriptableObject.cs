@@ -45,7 +45,7 @@ public class StyleScriptableObject : ScriptableObject
     public AnimationCurve buttonPulseCurve;
 
     /// <summary>
-    /// These sprite arrays are presumably indexed in parallel by level button state.
+    /// One sprite array per level button state (open, passed, locked), each indexed by level number.
     /// </summary>
     [FoldoutGroup("Level buttons")]
     public Sprite[] levelsNormalSprites;

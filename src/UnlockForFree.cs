@@ -52,7 +52,7 @@ public class UnlockForFree : MonoBehaviour
             yield return null;
         }
 
-        if (counter == 3)
+        if (counter == tapsToUnlock)
         {
             UnlockAllChapters();
         }
