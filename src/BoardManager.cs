@@ -4,7 +4,6 @@ using System.Collections.Generic; //Allows us to use Lists.
 using System.Linq;
 using Random = UnityEngine.Random; //Tells Random to use the Unity Engine random number generator.
 using VoxelBusters.AssetStoreProductUtility;
-using VoxelBusters.DesignPatterns;
 using EZ_Pooling;
 using Sirenix.OdinInspector;
 

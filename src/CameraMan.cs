@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using VoxelBusters.DesignPatterns;
 
 /// <summary>
 /// Drives the orthographic camera zoom and pans between menu, level and dialogs, and starts or

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using VoxelBusters.DesignPatterns;
 
 public class ChristmasEnvironment : MonoBehaviour
 {

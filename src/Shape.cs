@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using VoxelBusters.DesignPatterns;
 
 /// <summary>
 /// Pipe piece that turns a quarter turn per click and reports start and end through the base class
